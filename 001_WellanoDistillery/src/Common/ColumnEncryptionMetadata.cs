@@ -1,0 +1,67 @@
+using Wellano.Distillery.Destinations;
+using Wellano.Extractors.Common;
+using Wellano.Json;
+using System.Collections.Generic;
+
+namespace Wellano.Distillery.Common
+{
+    /// <summary>
+    /// Meta data for exported encrypted columns.
+    /// </summary>
+    public class ColumnEncryptionMetaData : IJsonSerializable
+    {
+        public IList<ResultColumn> ColumnInformation { get; set; }
+
+        public byte[] EncryptedKey { get; set; }
+        public bool IsBW { get; set; }
+
+        public IJsonSerializable DestinationDefinition { get; set; }
+
+        public IJsonSerializable DestinationSettings { get; set; }
+        public bool ReadJson(JsonReader reader)
+        {
+            // Reading is not supported; this metadata is only written.
+            return false;
+        }
+
+        public virtual void WriteJson(JsonWriter writer)
+        {
+            writer.WriteObjectStart();
+            // Member order is fixed: key, columns, destination type, definition, isBW, settings.
+            writer.Write("encryptedKey", EncryptedKey);
+            writer.WriteNewMemberOrElement();
+            writer.WriteName("columnInformation");
+            writer.WriteArrayStart();
+            if (ColumnInformation.Count > 0)
+            {
+                ResultColumn i = ColumnInformation[0];
+                i.WriteJson(writer);
+                for (int j = 1; j < ColumnInformation.Count; ++j)
+                {
+                    i = ColumnInformation[j];
+                    writer.WriteNewMemberOrElement();
+                    i.WriteJson(writer);
+                }
+            }
+            writer.WriteArrayEnd();
+            // The cast runs before the null check below, so DestinationDefinition must implement
+            // IDestinationDefinition and must not be null.
+            writer.Write("destinationType", ((IDestinationDefinition)DestinationDefinition).Info.DefinitionName);
+            writer.WriteNewMemberOrElement();
+            // The separator is written even when the member that follows is skipped.
+            if (DestinationDefinition != null)
+            {
+                writer.WriteName("destinationDefinition");
+                DestinationDefinition.WriteJson(writer);
+            }
+            writer.Write("isBW", IsBW);
+            writer.WriteNewMemberOrElement();
+            if (DestinationSettings != null)
+            {
+                writer.WriteName("destinationSettings");
+                DestinationSettings.WriteJson(writer);
+            }
+            writer.WriteObjectEnd();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Wellano.Common;
+using Wellano.Distillery.Destinations;
+using Wellano.Extractors.Common;
+using Wellano.Extractors.Odp;
+
+namespace Wellano.Distillery.Common
+{
+    public static class OdpDefinitionExtensions
+    {
+        /// <summary>
+        /// The output keeps the field order and the selection order of the ODP definition; only the
+        /// values of the selections are copied.
+        /// </summary>
+        public static NamedList<FieldInfo> GetFieldInfos(this OdpDefinition odpDefinition)
+        {
+            IList<OdpField> odpFields = odpDefinition.Fields;
+            int nodpFields = odpFields.Count;
+            var fieldInfos = new NamedList<FieldInfo>(nodpFields);
+            for (int i = 0; nodpFields > i; ++i)
+            {
+                OdpField odpField = odpFields[i];
+                IList<Selection> odpSelections = odpField.Selections;
+                int nodpSelections = odpSelections.Count;
+                IList<SelectionInfo> selections = new SelectionInfo[nodpSelections];
+                for (int j = 0; nodpSelections > j; ++j)
+                {
+                    selections[j] = new SelectionInfo(odpSelections[j].Value);
+                }
+                fieldInfos.Add(new FieldInfo(odpField.Name, selections));
+            }
+            return fieldInfos;
+        }
+    }
+}
