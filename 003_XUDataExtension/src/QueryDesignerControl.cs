@@ -367,7 +367,7 @@ namespace XUDataExtension
         {
             for (int i = 0; i < reader.FieldCount; i++)
             {
-                gridPreview.Columns.Add(new DataGridViewColumn {
+                gridPreview.Columns.Add(new DataGridViewTextBoxColumn {
                     Name = reader.GetName(i),
                     HeaderText = reader.GetName(i),
                     ValueType = reader.GetFieldType(i)
