@@ -1,0 +1,40 @@
+using System;
+using System.Windows;
+
+namespace Wellano.Wpf
+{
+    /// <summary>
+    /// Message boxes of the WPF settings dialogs.
+    /// </summary>
+    public static class TheoMessageHelper
+    {
+        public static void ShowError(string message, Exception exception)
+            => ShowError(exception == null ? message : $"{message}\n\nDetails:\n{exception}");
+
+        public static void ShowError(string message)
+            => Show(message, "Error", MessageBoxImage.Error);
+
+        public static void ShowWarning(string message)
+            => Show(message, "Warning", MessageBoxImage.Warning);
+
+        public static void ShowInfo(string message)
+            => Show(message, "Information", MessageBoxImage.Information);
+
+        private static void Show(string message, string caption, MessageBoxImage image)
+        {
+            var owner = Application.Current?.Windows.Count > 0 ? GetActiveWindow() : null;
+            if (owner != null)
+                MessageBox.Show(owner, message, caption, MessageBoxButton.OK, image);
+            else
+                MessageBox.Show(message, caption, MessageBoxButton.OK, image);
+        }
+
+        private static Window GetActiveWindow()
+        {
+            foreach (Window window in Application.Current.Windows)
+                if (window.IsActive)
+                    return window;
+            return null;
+        }
+    }
+}
