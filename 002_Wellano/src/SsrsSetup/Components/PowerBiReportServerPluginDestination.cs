@@ -31,15 +31,15 @@ namespace SsrsSetup.Components
         public PowerBiReportServerPluginDestination(string instancePath, string instanceId)
             : base($"Power BI Report Server (Id: '{instanceId}')", instancePath)
         {
-            extensionPath = Path.Combine(Path, @"bin\");
+            extensionPath = System.IO.Path.Combine(Path, @"bin\");
             // Path.Combine gets one argument here, so the file name is appended to Path by plain
             // string concatenation and Path must already end with a separator.
-            rsReportServerConfig = Path.Combine(Path + "rsreportserver.config");
-            rsSrvPolicyConfig = Path.Combine(Path + "rssrvpolicy.config");
+            rsReportServerConfig = System.IO.Path.Combine(Path + "rsreportserver.config");
+            rsSrvPolicyConfig = System.IO.Path.Combine(Path + "rssrvpolicy.config");
         }
 
-        private string WellanoCommonDll => Path.Combine(extensionPath, "Wellano.Common.dll");
-        private string WellanoNetDll => Path.Combine(extensionPath, "Wellano.Net.dll");
+        private string WellanoCommonDll => System.IO.Path.Combine(extensionPath, "Wellano.Common.dll");
+        private string WellanoNetDll => System.IO.Path.Combine(extensionPath, "Wellano.Net.dll");
 
         public Exception Exception { get; private set; }
 
