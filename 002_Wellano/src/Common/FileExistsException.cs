@@ -5,7 +5,7 @@ namespace Wellano.Common
     /// <summary>
     /// IOException for a path that already exists, keeping the path and the caller's HRESULT.
     /// </summary>
-    sealed class FileExistsException : IOException
+    public sealed class FileExistsException : IOException
     {
         public string Path { get; }
 

@@ -10,7 +10,7 @@ namespace Wellano.Common
 	/// Every retry helper here catches only sharing violations or IO/access errors and waits a
 	/// fixed pause between tries; other exceptions pass straight through.
 	/// </summary>
-	internal static class IoHelper
+	public static class IoHelper
 	{
 		/// <summary>
 		/// Values are the low 16 bits of an HRESULT, compared through IsErrorCode.

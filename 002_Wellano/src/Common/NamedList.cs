@@ -8,7 +8,7 @@ namespace Wellano.Common
 	/// Keeps a case-insensitive map from name to position that has to match the list after every
 	/// change, so names must be unique ignoring case.
 	/// </summary>
-	internal class NamedList<T> : IList<T> where T : IHasName
+	public class NamedList<T> : IList<T> where T : IHasName
 	{
 		private readonly List<T> elements;
 		private readonly Dictionary<string, int> namesToIndices;

@@ -7,7 +7,7 @@ namespace Wellano.Common
 	/// Holds exactly one of a decimal or a double, keeping decimal precision when the parsed value
 	/// fits.
 	/// </summary>
-	internal readonly struct Number
+	public readonly struct Number
 	{
 		private readonly decimal? decimalValue;
 		private readonly double? doubleValue;

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace Wellano.Common
 {
-	internal static class StringHelper
+	public static class StringHelper
 	{
 		public static string TrimEndSpace(string value)
 		{
@@ -207,12 +207,12 @@ namespace Wellano.Common
 			NumberGroupSeparator = string.Empty
 		};
 
-		public static bool IsAsciiDigit(in char value)
+		public static bool IsAsciiDigit(this in char value)
 		{
 			return '0' <= value && value <= '9';
 		}
 
-		public static int AsciiDigitToInt(in char value)
+		public static int AsciiDigitToInt(this in char value)
 		{
 			return checked(value - '0');
 		}
@@ -229,7 +229,7 @@ namespace Wellano.Common
 		/// Hours are not reduced modulo a day, so 1 day 2 h 3 min 4.005 s gives "PT26H03M04.005S";
 		/// a negative span puts minus signs on each part.
 		/// </summary>
-		public static string ToIso8601Duration(in TimeSpan timeSpanValue)
+		public static string ToIso8601Duration(this in TimeSpan timeSpanValue)
 		{
 			CultureInfo culture = CultureInfo.InvariantCulture;
 			return string.Format(

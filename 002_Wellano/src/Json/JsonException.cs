@@ -5,7 +5,7 @@ namespace Wellano.Json
     /// <summary>
     /// Error type for data parsing failures; constructors only forward to the base exception.
     /// </summary>
-    internal class JsonException : Exception
+    public class JsonException : Exception
     {
         public JsonException()
         {

@@ -5,11 +5,12 @@ using System.Globalization;
 using System.IO;
 using Wellano.Common;
 using Enum = System.Enum;
+using Encoding = Wellano.Common.Encoding;
 
 namespace Wellano.Json
 {
     [SuppressMessage("ReSharper", "MemberCanBeMadeStatic.Global")]
-    internal sealed class JsonWriter
+    public sealed class JsonWriter
     {
         /// <summary>
         /// Holds 100 spaces and each level indents by 4, so nesting deeper than 25 levels makes the

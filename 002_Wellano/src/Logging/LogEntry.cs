@@ -14,7 +14,7 @@ namespace Wellano.Logging
     /// One log line: a UTC start time plus elapsed offset, a one-letter level, an optional source
     /// and a single-line message.
     /// </summary>
-    internal sealed class LogEntry
+    public sealed class LogEntry
     {
         /// <summary>
         /// A single shared instance is thrown each time, so its stack trace reflects the latest

@@ -8,7 +8,7 @@ namespace Wellano.Logging
     /// Base for all loggers: serializes appends, splits multi-line messages and stamps entries
     /// relative to a start time set by Start.
     /// </summary>
-    internal abstract class LoggerBase : ILog
+    public abstract class LoggerBase : ILog
     {
         private readonly object appendLock = new object();
 

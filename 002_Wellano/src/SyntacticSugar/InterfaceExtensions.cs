@@ -2,7 +2,7 @@ using System;
 
 namespace Wellano.SyntacticSugar
 {
-    internal static class InterfaceExtensions
+    public static class InterfaceExtensions
     {
         /// <summary>
         /// True when both are null; for value types the null checks are always false, so only

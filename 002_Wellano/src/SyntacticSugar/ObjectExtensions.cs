@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Wellano.SyntacticSugar
 {
-    internal static class ObjectExtensions
+    public static class ObjectExtensions
     {
         public static void ThrowIfNull(this object value, string parameterName)
         {

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace Wellano.SyntacticSugar
 {
-    internal static class StringExtensions
+    public static class StringExtensions
     {
         public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
 

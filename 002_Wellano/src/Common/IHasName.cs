@@ -1,0 +1,10 @@
+namespace Wellano.Common
+{
+	/// <summary>
+	/// An element that NamedList can find by its name.
+	/// </summary>
+	public interface IHasName
+	{
+		string Name { get; }
+	}
+}
