@@ -14,12 +14,21 @@ namespace Wellano.Distillery.Destinations
 		public void Initialize(DestinationSettings destinationSettings, bool isAppendPossible)
 		{
 			DataContext = destinationSettings;
+			// As in ExistingFilesUserControl: Append is stored as None, any other value but Abort shows Replace.
+			var action = ((IFileDestinationSettings) destinationSettings).ExistingFileAction;
+			(action == ExistingFileAction.None ? AppendRB : action == ExistingFileAction.Abort ? AbortRB : ReplaceRB).IsChecked = true;
 
 			// Collapsed removes the append option along with its layout space.
 			if (false == isAppendPossible)
 			{
 				AppendRB.Visibility = System.Windows.Visibility.Collapsed;
 			}
+		}
+
+		private void RadioButton_Checked(object sender, System.Windows.RoutedEventArgs e)
+		{
+			((IFileDestinationSettings) DataContext).ExistingFileAction
+				= sender == AppendRB ? ExistingFileAction.None : sender == AbortRB ? ExistingFileAction.Abort : ExistingFileAction.Replace;
 		}
 	}
 }

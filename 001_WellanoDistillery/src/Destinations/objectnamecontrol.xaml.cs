@@ -18,6 +18,12 @@ namespace Wellano.Distillery.Destinations
 		public void Initialize(NameGenerator nameGenerator)
 		{
 			DataContext = nameGenerator;
+			// Read first: each input's handler writes every input back to the generator.
+			var mode = nameGenerator.ObjectNamingMode;
+			var appendsTimestamp = nameGenerator.AppendsTimestamp;
+			CustomInput.Text = nameGenerator.CustomName;
+			TimestampCB.IsChecked = appendsTimestamp;
+			(mode == ObjectNamingMode.SAPObject ? ObjectNameRB : mode == ObjectNamingMode.Custom ? CustomRB : ExtractionNameRB).IsChecked = true;
 		}
 
 		private void Selection_Changed(object sender, RoutedEventArgs e)
@@ -30,6 +36,11 @@ namespace Wellano.Distillery.Destinations
 
 		private void UpdateExtractionName()
 		{
+			var nameGenerator = (NameGenerator) DataContext;
+			nameGenerator.CustomName = CustomInput.Text;
+			nameGenerator.AppendsTimestamp = TimestampCB.IsChecked == true;
+			nameGenerator.ObjectNamingMode = ObjectNameRB.IsChecked == true ? ObjectNamingMode.SAPObject
+				: CustomRB.IsChecked == true ? ObjectNamingMode.Custom : ObjectNamingMode.ExtractionName;
 			try
 			{
 				// The cast requires Initialize to have set the DataContext. The preview uses the
