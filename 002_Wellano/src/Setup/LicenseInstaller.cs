@@ -63,8 +63,8 @@ namespace Wellano.Setup
                         // CreateNewWithout overwriting an existing license, the case of one
                         // appearing since the check goes to the FileExistsException handler.
                         using (var fileStream = IoHelper.OpenFileRetryWrite(path: licensePath,
-                                                                                mode: FileMode.CreateNew,
-                                                                                share: FileShare.None))
+                                                                                fileMode: FileMode.CreateNew,
+                                                                                fileShare: FileShare.None))
                         {
                             await resourceStream.CopyToAsync(fileStream);
                         }
@@ -114,7 +114,7 @@ namespace Wellano.Setup
                 try
                 {
                     ProgressReporter.Report("Deleting default license...");
-                    IoHelper.DeleteFileRetry(path: filename);
+                    IoHelper.DeleteFileRetry(fileName: filename);
                 }
                 catch (IOException)
                 {

@@ -42,7 +42,7 @@ namespace Wellano.Setup
                 return base.UninstallAsync(state: state, progressReporter: progressReporter);
 
             foreach (ShortCut shortCut in shortCuts)
-                ShortCut.TryRemove(directory: startMenuFolder, shortCut: shortCut);
+                ShortCut.TryRemove(rootDir: startMenuFolder, shortCut: shortCut);
 
             // Delete start menu folder iff there are no other shortcuts left.
             if (Directory.Exists(startMenuFolder))
@@ -83,7 +83,7 @@ namespace Wellano.Setup
             Directory.CreateDirectory(startMenuFolder);
 
             foreach (ShortCut shortCut in shortCuts)
-                ShortCut.Create(directory: startMenuFolder, installationDirectory: state.RootInstallationDirectory, shortCut: shortCut);
+                ShortCut.Create(targetDir: startMenuFolder, rootDir: state.RootInstallationDirectory, shortCut: shortCut);
         }
     }
 }

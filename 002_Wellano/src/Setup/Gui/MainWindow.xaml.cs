@@ -16,7 +16,7 @@ namespace Wellano.Setup.Gui
         /// </summary>
         private readonly SetupGuiManager guiManager;
 
-        public MainWindow(IInstallationInfo installationInfo, SetupState state, int pageIndex, bool isUninstall)
+        internal MainWindow(IInstallationInfo installationInfo, SetupState state, int pageIndex, bool isUninstall)
         {
             InitializeComponent();
             this.guiManager = new SetupGuiManager(this, installationInfo, state, pageIndex, isUninstall,

@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Wellano.Setup.Gui.Progress.Tree;
 
 namespace Wellano.Setup.Gui
 {

@@ -2,8 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Markup;
-using Wellano.Setup.Logging;
-using Wellano.Setup.Mutation;
 
 namespace Wellano.Setup.Gui
 {
