@@ -7,9 +7,9 @@ namespace Wellano.Common
 	/// </summary>
 	internal sealed class ReadBuffer<T> where T : unmanaged
 	{
-		private readonly int elementSize;
+		private readonly int elementSize = Buffer.ByteLength(new T[1]);
 
-		private T[] elements;
+		private T[] elements = Array.Empty<T>();
 
 		public int ElementsCount { get; private set; }
 

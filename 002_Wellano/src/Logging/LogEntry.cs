@@ -273,9 +273,8 @@ namespace Wellano.Logging
                     var chars = converter.Decode(new ArraySegment<byte>(bytes, 0, length));
                     foreach (var line in splitter.SplitCrLf(chars))
                     {
-                        // This tests the whole decoded chunk, not the line, so empty lines still
-                        // go to Parse and yield null.
-                        if (0 == chars.Count)
+                        // Empty lines hold no entry and are skipped.
+                        if (0 == line.Count)
                         {
                             continue;
                         }
@@ -286,10 +285,10 @@ namespace Wellano.Logging
                 }
 
                 // missed entry
-                ArraySegment<char>? lastEntry = splitter.Flush();
-                if (lastEntry.HasValue)
+                ArraySegment<char> lastEntry = splitter.Flush();
+                if (0 < lastEntry.Count)
                 {
-                    processEntry(Parse(lastEntry.Value, startedAt));
+                    processEntry(Parse(lastEntry, startedAt));
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace Wellano.Logging
@@ -89,6 +90,15 @@ namespace Wellano.Logging
                     this.AppendUnchecked(splitted);
                 }
             }
+        }
+
+        /// <summary>
+        /// Formats with the invariant culture, as LogWithSource.FormatAndLog does, and logs at the
+        /// current UTC time.
+        /// </summary>
+        public void Log(string source, LogLevel level, string format, object[] args)
+        {
+            this.Log(DateTime.UtcNow, in source, in level, string.Format(CultureInfo.InvariantCulture, format, args));
         }
 
         public void Log(in string source, in Exception exception, in string message)

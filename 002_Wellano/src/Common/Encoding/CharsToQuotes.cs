@@ -85,7 +85,7 @@ namespace Wellano.Common.Encoding
         private void UpdateSegment(int segmentEnd)
         {
             var segmentCount = checked(segmentEnd - segmentStart);
-            Segment = new ArraySegment<char>(chunk.Array, segmentStart, segmentCount);
+            Segment = new ArraySegment<char>(chunk.Array, checked(chunk.Offset + segmentStart), segmentCount);
             // The extra 1 skips the quote that ended this segment; at the end of a chunk it moves
             // past the count, so Feed can accept the next chunk.
             segmentStart = checked(segmentStart + segmentCount + 1);

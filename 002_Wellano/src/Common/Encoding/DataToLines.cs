@@ -86,7 +86,7 @@ namespace Wellano.Common.Encoding
 
                     // The length excludes the CR: for example, with the segment starting at 0,
                     // "ab\r\n" has its LF at 3, which gives a length of 3 - 1 - 0 = 2.
-                    var lineEnd = j == 0 && emptyBeginning == 0 ? 0 : j - 1 - emptyBeginning;
+                    var lineEnd = j == emptyBeginning ? 0 : j - 1 - emptyBeginning;
 
                     // Buffered data from earlier input means this line started before this
                     // segment, so the new part is added to it and the whole line is returned as
