@@ -41,7 +41,7 @@ namespace Wellano.Distillery.Common {
                        new RunParameterList(
                            "source",
                            "Sets the name of the source",
-                           "sources",
+                           "Source",
                            extraction.Source.ItemName,
                            sources),
                        new RunParameterList(

@@ -98,6 +98,8 @@ namespace Wellano.Distillery.Destinations
             this.Suffix = suffix;
         }
 
+        public IGUIState CopyForGUI => new NameGenerator(this);
+
         public void UseScriptEvaluator(XtractScriptEvaluator scriptEvaluator)
         {
             ScriptEvaluator = scriptEvaluator ?? throw new ArgumentNullException(nameof(scriptEvaluator));
