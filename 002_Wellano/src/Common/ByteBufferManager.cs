@@ -122,10 +122,10 @@ namespace Wellano.Common
             {
                 WriteOffset = checked(WriteOffset + bytesWritten);
             }
-            else
+            else if (bytesWritten < 0)
             {
                 // Grows the buffer by exactly the shortfall and then retries. A result of exactly
-                // 0 adds nothing, so IncreaseBuffer throws because the new size is not larger.
+                // 0 is an empty value, which writes nothing.
                 IncreaseBuffer(checked(Buffer.Length + Math.Abs(bytesWritten)));
                 Write(value);
             }
@@ -250,7 +250,7 @@ namespace Wellano.Common
             {
                 WriteOffset = checked(WriteOffset + bytesWritten);
             }
-            else
+            else if (bytesWritten < 0)
             {
                 IncreaseBuffer(checked(Buffer.Length + Math.Abs(bytesWritten)));
                 Write(value);
