@@ -98,7 +98,7 @@ namespace Wellano.Common.Encoding
                         var buffered = readBuffer.Flush();
                         // When the CR was the last element of the previous input it sits in the
                         // buffer, so it is dropped here.
-                        var countWithoutCr = buffered is { Count: > 0 } b && b.Array[b.Count - 1].Equals(previous)
+                        var countWithoutCr = j == segment.Offset && buffered.Count > 0
                             ? new T[buffered.Count - 1]
                             : new T[buffered.Count];
 
