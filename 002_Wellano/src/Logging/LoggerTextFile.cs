@@ -36,7 +36,7 @@ namespace Wellano.Logging
         private void OpenAppend(string path)
         {
             this.fileStream = IoHelper.OpenFileRetryAppend(path, FileShare.Read);
-            this.writer = new StreamWriter(this.fileStream, Encoding.Utf8NoPreamble.Instance);
+            this.writer = new StreamWriter(this.fileStream, Encoding.Utf8NoPreamble.Instance) { NewLine = "\r\n" };
         }
 
         /// <summary>
@@ -91,11 +91,12 @@ namespace Wellano.Logging
 
             // Started from the chosen timestamp so UtcStartedAt matches the file name.
             base.Start(in timestamp);
-            this.writer = new StreamWriter(this.fileStream, Encoding.Utf8NoPreamble.Instance);
+            this.writer = new StreamWriter(this.fileStream, Encoding.Utf8NoPreamble.Instance) { NewLine = "\r\n" };
         }
 
         protected internal override void AppendUnchecked(in LogEntry entry)
         {
+            // Entries end with CR LF on every platform, as LogEntry.ReadEntriesAsync splits them.
             this.writer.WriteLine(entry.ToString());
             // Flushed per entry so the file stays current if the process ends abruptly.
             this.writer.Flush();
