@@ -40,9 +40,9 @@ namespace Wellano.Distillery.Common
             // If newline termination is missing (because the value field originates
             // from RunParameterStringList with Type "List (string)"), the csv parsing
             // fails because everything is kept buffered in memory...
-            if (!parameterValue.EndsWith(Environment.NewLine))
+            if (!parameterValue.EndsWith("\r\n"))
             {
-                parameterValue = parameterValue + Environment.NewLine;
+                parameterValue = parameterValue + "\r\n";
             }
 
             // Every cell of every line is yielded in order, so a value spread over several lines
