@@ -103,9 +103,10 @@ namespace Wellano.Tests.Setup
 
 			// Reverse order, children first; a failing component does not stop the others.
 			Assert.Equal(new[] { "Tools", "Core Part", "Core" }, log);
-			string[] lines = errors.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-			Assert.Contains("ERROR: Failed to uninstall component Tools: locked", lines.Select(l => l.Substring(25)));
-			Assert.Contains("Setup completed successfully", lines.Select(l => l.Substring(25)));
+			// A parent setup strips the first 25 characters of each line.
+			var lines = errors.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None).Where(l => l.Length > 25).Select(l => l.Substring(25));
+			Assert.Contains("ERROR: Failed to uninstall component Tools: locked", lines);
+			Assert.Contains("Setup completed successfully", lines);
 
 			// A mandatory component stays selected whatever the saved selection says.
 			var saved = JsonReader.FromFile<SelectedComponentDictionary>(selectionFile);
