@@ -1,5 +1,7 @@
 using System;
+using Wellano.Setup;
 using Wellano.Setup.Config;
+using Wellano.Setup.Error;
 using Xunit;
 
 namespace Wellano.Tests.Setup
@@ -28,6 +30,13 @@ namespace Wellano.Tests.Setup
 		{
 			Assert.Throws<IndexOutOfRangeException>(() => SetupConfiguration.FromArguments(new[] { "--page-index" }));
 			Assert.Throws<FormatException>(() => SetupConfiguration.FromArguments(new[] { "--state-json", "not base64!" }));
+		}
+
+		[Fact]
+		public void RunEndsQuietlyWithOneOnCancellationButLetsAMalformedArgumentThrough()
+		{
+			Assert.Equal(1, SetupRunner.Run(new[] { "--unattended" }, () => throw new ForceSetupToCancelException()));
+			Assert.Throws<FormatException>(() => SetupRunner.Run(new[] { "--page-index", "x" }, () => throw new InvalidOperationException()));
 		}
 	}
 }
