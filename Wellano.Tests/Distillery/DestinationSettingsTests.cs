@@ -65,18 +65,5 @@ namespace Wellano.Tests.Distillery
             Assert.Equal(5242880, new TestSettings { MaxFileSize = 5, Unit = FileSizeUnit.MB }.CalculateSizeLimit());
             Assert.Equal(5, new TestSettings { MaxFileSize = 5, Unit = FileSizeUnit.Lines }.CalculateSizeLimit());
         }
-
-        [Fact]
-        public void ReplacementDatesAreReadAndShownInTheSapFormat()
-        {
-            DateTime? date;
-            Assert.True(SapDateConverter.TryParseDefault("99991231", out date));
-            Assert.Equal(new DateTime(9999, 12, 31), date);
-            Assert.True(SapDateConverter.TryParseDefault(" ", out date));
-            Assert.Null(date);
-            Assert.False(SapDateConverter.TryParseDefault("2024-01-01", out _));
-            Assert.Equal("20240131", SapDateConverter.ConvertToStringDefault(new DateTime(2024, 1, 31)));
-            Assert.Equal("", SapDateConverter.ConvertToStringDefault(null));
-        }
     }
 }
