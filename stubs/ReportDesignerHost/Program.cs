@@ -22,7 +22,7 @@ namespace ReportDesignerHost
 
 			var connection = new RsConnection { ConnectionString = args[0] };
 			var command = connection.CreateCommand();
-			command.CommandText = args.Length > 1 ? File.ReadAllText(args[1]) : "";
+			command.CommandText = args.Length > 1 ? File.ReadAllText(args[1]).Trim() : "";
 
 			var designer = new RsQueryDesigner { Connection = connection, Command = command };
 
