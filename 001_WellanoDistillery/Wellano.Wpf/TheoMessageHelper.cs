@@ -21,20 +21,6 @@ namespace Wellano.Wpf
             => Show(message, "Information", MessageBoxImage.Information);
 
         private static void Show(string message, string caption, MessageBoxImage image)
-        {
-            var owner = Application.Current?.Windows.Count > 0 ? GetActiveWindow() : null;
-            if (owner != null)
-                MessageBox.Show(owner, message, caption, MessageBoxButton.OK, image);
-            else
-                MessageBox.Show(message, caption, MessageBoxButton.OK, image);
-        }
-
-        private static Window GetActiveWindow()
-        {
-            foreach (Window window in Application.Current.Windows)
-                if (window.IsActive)
-                    return window;
-            return null;
-        }
+            => MessageBox.Show(message, caption, MessageBoxButton.OK, image);
     }
 }
