@@ -141,6 +141,9 @@ namespace Wellano.Tests.Distillery
             Assert.Equal("{\"encryptedKey\":\"AQI=\",\"columnInformation\":[" + col + "," + col + "],\"destinationType\":\"TestDestination\","
                 + "\"destinationDefinition\":{\"host\":\"localhost\"},\"isBW\":false,\"destinationSettings\":{\"isSurrogateKeyEnabled\":false}}",
                 Json.Compact(metadata));
+
+            metadata.DestinationSettings = null;
+            Assert.EndsWith("\"isBW\":false}", Json.Compact(metadata));
         }
     }
 }

@@ -47,17 +47,16 @@ namespace Wellano.Distillery.Common
             // The cast runs before the null check below, so DestinationDefinition must implement
             // IDestinationDefinition and must not be null.
             writer.Write("destinationType", ((IDestinationDefinition)DestinationDefinition).Info.DefinitionName);
-            writer.WriteNewMemberOrElement();
-            // The separator is written even when the member that follows is skipped.
             if (DestinationDefinition != null)
             {
+                writer.WriteNewMemberOrElement();
                 writer.WriteName("destinationDefinition");
                 DestinationDefinition.WriteJson(writer);
             }
             writer.Write("isBW", IsBW);
-            writer.WriteNewMemberOrElement();
             if (DestinationSettings != null)
             {
+                writer.WriteNewMemberOrElement();
                 writer.WriteName("destinationSettings");
                 DestinationSettings.WriteJson(writer);
             }
