@@ -107,6 +107,10 @@ namespace Wellano.Tests.DistilleryControls
                 Get<TextBox>(control, "customTextBox").Text = "Orders";
                 Assert.Equal(ObjectNamingMode.Custom, generator.ObjectNamingMode);
                 Assert.Equal("Orders", preview.Text);
+                Get<TextBox>(control, "customTextBox").Text = "#{Source.";
+                Assert.NotEqual("#{Source.", preview.Text);
+                Assert.NotEmpty(preview.Text);
+                Get<TextBox>(control, "customTextBox").Text = "Orders";
 
                 var raised = false;
                 control.AppendsTimestampChanged += (sender, args) => raised = generator.AppendsTimestamp;

@@ -1,4 +1,5 @@
 using System;
+using XtractKernel.Scripting;
 
 namespace Wellano.Distillery.Destinations
 {
@@ -189,8 +190,7 @@ namespace Wellano.Distillery.Destinations
                     = ObjectNamingMode.ExtractionName;
             }
 
-            this.objectNameTextBox.Text =
-                this.nameGenerator.GenerateName(DateTime.Now);
+            this.UpdatePreview();
         }
 
         private void customTextBox_TextChanged(
@@ -199,8 +199,7 @@ namespace Wellano.Distillery.Destinations
             // Every edit is passed on as it is, including empty text.
             this.nameGenerator.CustomName = this.customTextBox.Text;
 
-            this.objectNameTextBox.Text =
-                this.nameGenerator.GenerateName(DateTime.Now);
+            this.UpdatePreview();
         }
 
         private void timestampCheckBox_CheckedChanged(
@@ -218,11 +217,24 @@ namespace Wellano.Distillery.Destinations
 
             // The preview uses the current time, so the timestamp part shows when the change was
             // made.
-            this.objectNameTextBox.Text =
-                this.nameGenerator.GenerateName(DateTime.Now);
+            this.UpdatePreview();
         }
 
         #endregion Event Handler
+
+        private void UpdatePreview()
+        {
+            try
+            {
+                this.objectNameTextBox.Text =
+                    this.nameGenerator.GenerateName(DateTime.Now);
+            }
+            catch (XtractScriptEvaluatorException exception)
+            {
+                // A script error replaces the preview text, as in the WPF control.
+                this.objectNameTextBox.Text = exception.Message;
+            }
+        }
 
         #region Initialization
 
