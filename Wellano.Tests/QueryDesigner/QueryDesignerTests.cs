@@ -110,7 +110,7 @@ namespace Wellano.Tests.QueryDesigner
 			designer.SelectExtractionByName("Orders");
 			Assert.Equal("Orders", Stored(designer).ExtractionName);
 			Assert.Empty(Stored(designer).Parameters);
-			Assert.Equal(new[] { "rows" }, designer.UpdateRuntimeParameters().ExtractionParameters.Select(p => p.Name));
+			Assert.Equal(new[] { "rows", "preview" }, designer.UpdateRuntimeParameters().ExtractionParameters.Select(p => p.Name));
 
 			var unknown = Designer("?name=Nope").UpdateRuntimeParameters();
 			Assert.False(unknown.WasSuccessful);
