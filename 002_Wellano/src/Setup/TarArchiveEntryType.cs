@@ -1,11 +1,11 @@
 namespace Wellano.Setup
 {
-	/// <summary>
-	/// The type flag of a tar header.
-	/// </summary>
-	internal enum TarArchiveEntryType
-	{
-		Normal = '0',
-		Directory = '5'
-	}
+    /// <summary>
+    /// The type flag of a tar header.
+    /// </summary>
+    internal enum TarArchiveEntryType
+    {
+        Normal = '0',
+        Directory = '5'
+    }
 }
