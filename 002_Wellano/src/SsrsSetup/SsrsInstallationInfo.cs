@@ -24,8 +24,15 @@ namespace SsrsSetup
 
 		public IList<ProductComponent> Components { get; } = new List<ProductComponent>
 		{
-			new ParentComponent("Power BI Report Server", ReportServerInstanceDetector.DetectInstancesAndCreateComponents(new Helpers.RegistryHelper())),
+			new ParentComponent("Power BI Report Server", ReportServerInstanceDetector.DetectInstancesAndCreateComponents(new Helpers.RegistryHelper()))
+			{
+				// Report server and Visual Studio folders lie under Program Files.
+				RequiresAdministratorPrivileges = true
+			},
 			new ParentComponent("Visual Studio", VisualStudioInstanceDetector.DetectInstancesAndCreateComponents())
+			{
+				RequiresAdministratorPrivileges = true
+			}
 		};
 
 		public ProductSpecificState CreateSetupState() => null;
