@@ -70,9 +70,11 @@ namespace Wellano.Tests.Common
         {
             var start = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             Assert.Throws<InvalidOperationException>(() => LogEntry.New(start, start.AddHours(100), LogLevel.Info, "s", "m").ToString());
-            foreach (var bad in new[] { "PT00H00M00.000S X s: m", "PT00H00M00.000S I no delimiter", "PT0xH00M00.000S I s: m", "short" })
+            // Each entry lies in a longer buffer, as in ReadEntriesAsync, whose following space must not be read.
+            foreach (var bad in new[] { "PT00H00M00.000S X s: m", "PT00H00M00.000S I no delimiter", "PT0xH00M00.000S I s: m", "short",
+                         "PT00H00M00.000S I src:", "PT00H00M00.000S I :" })
             {
-                Assert.Throws<ArgumentException>(() => LogEntry.Parse(new ArraySegment<char>(bad.ToCharArray()), start));
+                Assert.Throws<ArgumentException>(() => LogEntry.Parse(new ArraySegment<char>((bad + " m").ToCharArray(), 0, bad.Length), start));
             }
             Assert.Null(LogEntry.Parse(new ArraySegment<char>(new char[0]), start));
         }

@@ -124,8 +124,8 @@ namespace Wellano.Logging
                 return null;
             }
 
-            // assert sufficient space for header
-            if (19 > entryLength)
+            // assert sufficient space for header and the delimiter with its padding space
+            if (20 > entryLength)
             {
                 throw ParseException;
             }
@@ -204,8 +204,8 @@ namespace Wellano.Logging
                 throw ParseException;
             }
 
-            // assert delimiter is next to the our padding space
-            if (' ' != chars[checked(delimiterIndex + 1)])
+            // assert delimiter is next to the our padding space, inside the entry
+            if (delimiterIndexEnd == checked(delimiterIndex + 1) || ' ' != chars[checked(delimiterIndex + 1)])
             {
                 throw ParseException;
             }
