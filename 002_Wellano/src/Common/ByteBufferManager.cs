@@ -114,9 +114,9 @@ namespace Wellano.Common
             {
                 throw new ArgumentNullException(nameof(value));
             }
-            // A positive result is the number of bytes written. A zero or negative result means
-            // the value did not fit, and its size tells how much to grow before the write is tried
-            // again.
+            // A positive result is the number of bytes written, and zero an empty value. A negative
+            // result means the value did not fit, and its size tells how much to grow before the
+            // write is tried again.
             int bytesWritten = byteSerializer.Write(Buffer, WriteOffset, value);
             if (bytesWritten > 0)
             {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Wellano.SyntacticSugar
 {
-    public static class ArrayExtensions
+    internal static class ArrayExtensions
     {
         public static readonly ArraySegment<byte> EmptySegment = new ArraySegment<byte>(Array.Empty<byte>());
 

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Wellano.SyntacticSugar
 {
-    public static class ExceptionHandling
+    internal static class ExceptionHandling
     {
         /// <summary>
         /// Swallows every exception from the action, so failures leave no trace.

@@ -2,7 +2,7 @@ using System;
 
 namespace Wellano.SyntacticSugar
 {
-    public static class InterfaceExtensions
+    internal static class InterfaceExtensions
     {
         /// <summary>
         /// True when both are null; for value types the null checks are always false, so only

@@ -20,7 +20,5 @@ namespace Wellano.Common.VersionHistory
 		public int Patch { get; }
 
 		public int Build { get; }
-
-		public override string ToString() => $"{Major}.{Minor}.{Patch}.{Build}";
 	}
 }

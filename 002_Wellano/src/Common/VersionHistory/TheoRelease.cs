@@ -31,7 +31,5 @@ namespace Wellano.Common.VersionHistory
 		public string Area { get; }
 
 		public string Description { get; }
-
-		public override string ToString() => $"{Major}.{Minor}.{Patch}";
 	}
 }
