@@ -40,6 +40,7 @@ namespace Wellano.Tests.Distillery
 
             Assert.Equal(new[] { "C", "A", "B" }, Names(table));
             Assert.Equal("c", table.Rows[0]["C"]);
+            Assert.Equal(DataRowState.Added, table.Rows[0].RowState);
             Assert.Equal(2, transformation.GetSource(0));
             Assert.Equal(2, transformation.GetDestination(1));
         }

@@ -144,6 +144,8 @@ namespace Wellano.Tests.Distillery
 
             metadata.DestinationSettings = null;
             Assert.EndsWith("\"isBW\":false}", Json.Compact(metadata));
+            metadata.DestinationDefinition = null;
+            Assert.EndsWith("}],\"isBW\":false}", Json.Compact(metadata));
         }
     }
 }

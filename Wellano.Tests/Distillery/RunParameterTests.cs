@@ -132,7 +132,7 @@ namespace Wellano.Tests.Distillery
             parameters.AddVariable(null);
             var (logger, _) = NewLogger();
 
-            parameters.Override(new NameValueCollection { { "query_where.sql", "MANDT = '100'" } }, null, logger);
+            parameters.Override(new NameValueCollection { { "query_where.sql", "MANDT = '100'" } }, NewExtraction(), logger);
 
             Assert.Equal("Text", parameters.Single().Type);
             Assert.Equal("SELECT * WHERE MANDT = '100'", parameters.Single().ReplaceVariable("SELECT * WHERE @Query_WHERE.Sql"));

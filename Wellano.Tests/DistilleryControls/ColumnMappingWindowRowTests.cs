@@ -18,6 +18,7 @@ namespace Wellano.Tests.DistilleryControls
             var row = new ColumnMappingWindowRow(new ResultColumn("MATERIAL", "", "", ResultType.String, 18, 0));
             var changed = new List<string>();
             row.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+            Assert.True(row.IsSourceNull);
 
             row.SourceColumn = source;
             Assert.False(row.IsSourceNull);

@@ -44,9 +44,8 @@ namespace Wellano.Distillery.Common
                 }
             }
             writer.WriteArrayEnd();
-            // The cast runs before the null check below, so DestinationDefinition must implement
-            // IDestinationDefinition and must not be null.
-            writer.Write("destinationType", ((IDestinationDefinition)DestinationDefinition).Info.DefinitionName);
+            // DestinationDefinition must implement IDestinationDefinition; without one no type is written.
+            writer.Write("destinationType", ((IDestinationDefinition)DestinationDefinition)?.Info.DefinitionName);
             if (DestinationDefinition != null)
             {
                 writer.WriteNewMemberOrElement();

@@ -287,10 +287,6 @@ namespace Wellano.Distillery.Common
         public void TransformToDestination(DataTable sourceTable)
         {
             TransformToDestination(sourceTable.Columns);
-
-            // AcceptChanges commits the table's pending row changes; the column reorder is applied
-            // by SetOrdinal.
-            sourceTable.AcceptChanges();
         }
         
         /// <summary>

@@ -106,9 +106,8 @@ namespace Wellano.Distillery.Common {
             const BindingFlags NonPublicBinding = BindingFlags.NonPublic | BindingFlags.Instance;
             const BindingFlags PublicOrNot = PublicBinding | NonPublicBinding;
 
-            // A null propertyName, as custom parameters have, makes GetProperty throw
-            // ArgumentNullException.
-            var property = instance.GetType().GetProperty(propertyName, PublicOrNot);
+            // Custom parameters have no propertyName and set no property.
+            var property = propertyName == null ? null : instance.GetType().GetProperty(propertyName, PublicOrNot);
             if (null == property) {
                 // A missing property is skipped silently, so a wrong propertyName gives no error.
                 return; // property not found

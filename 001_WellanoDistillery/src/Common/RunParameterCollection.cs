@@ -164,7 +164,7 @@ namespace Wellano.Distillery.Common {
         /// </summary>
         /// <param name="variableName">Name, without leading "<c>@</c>".</param>
         public void AddCustomParameter(string variableName) {
-            // propertyName is null, so OverrideProperty must not be called for custom parameters.
+            // propertyName is null, so OverrideProperty sets no property for custom parameters.
             // The default value is an empty string.
             Add(new RunParameterText(variableName, string.Empty, null, string.Empty));
         }

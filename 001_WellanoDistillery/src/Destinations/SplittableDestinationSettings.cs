@@ -16,8 +16,8 @@ namespace Wellano.Distillery.Destinations
 
         /// <summary>
         /// MaxFileSize counts megabytes for MB, otherwise bytes; 5 MB gives 5 * 1024 * 1024 =
-        /// 5242880. Int arithmetic overflows from 2048 MB on.
+        /// 5242880.
         /// </summary>
-        public int CalculateSizeLimit() => SizeUnit == FileSizeUnit.MB ? MaxFileSize * 1024 * 1024 : MaxFileSize;
+        public long CalculateSizeLimit() => SizeUnit == FileSizeUnit.MB ? MaxFileSize * 1024L * 1024 : MaxFileSize;
     }
 }

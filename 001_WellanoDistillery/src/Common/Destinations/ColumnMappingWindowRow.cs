@@ -8,7 +8,7 @@ namespace Wellano.Distillery.Common.Destinations {
         private ResultColumn sourceColumn;
         public ResultColumn SourceColumn {
             // Returns null while IsSourceNull is true, even if a column is still stored. A new row
-            // reports IsSourceNull as false before any column is assigned.
+            // reports IsSourceNull as true until a column is assigned.
             get { return IsSourceNull ? null : sourceColumn; }
             set {
                 // The flag is set and announced before the field changes.
@@ -20,7 +20,7 @@ namespace Wellano.Distillery.Common.Destinations {
 
         public ResultColumn DestinationColumn { get; }
 
-        private bool isSourceNull;
+        private bool isSourceNull = true;
         public bool IsSourceNull {
             get { return isSourceNull; }
             set {
