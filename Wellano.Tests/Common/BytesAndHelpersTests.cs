@@ -135,6 +135,8 @@ namespace Wellano.Tests.Common
             Assert.Equal(new[] { "b", "c" }, list.Select(n => n.Name));
             Assert.Equal(1, list.NameToIndex("C"));
             Assert.Throws<ArgumentException>(() => list.Add(new Named { Name = "B" }));
+            Assert.Throws<ArgumentException>(() => list[0] = new Named { Name = "C" });
+            Assert.Equal(0, list.NameToIndex("b"));
             Assert.Throws<KeyNotFoundException>(() => list["a"]);
             Assert.False(list.TryGetValue("a", out _));
         }

@@ -78,6 +78,9 @@ namespace Wellano.Tests.Common
             Assert.Equal(new[] { "ab", "cd", "" }, Split(charSplitter, charSplitter.SplitCrLf,
                 new[] { new ArraySegment<char>(chars, 0, 3), new ArraySegment<char>(chars, 5, 5) },
                 s => new string(s.Array, s.Offset, s.Count)));
+            // A chunk from an offset without a line end remains whole.
+            charSplitter.SplitCrLf(new ArraySegment<char>(chars, 3, 2)).ToList();
+            Assert.Equal("??", new string(charSplitter.GetRemaining().ToArray()));
 
             var tokenSplitter = new CharsToLines(';');
             Assert.Equal(new[] { "a\r\n", "bc", "", "d" }, Split(tokenSplitter, tokenSplitter.SplitToken,

@@ -93,5 +93,22 @@ namespace Wellano.Tests.Setup
 			Assert.False(File.Exists(Path.Combine(parent, "escaped.txt")));
 			Directory.Delete(parent, true);
 		}
+
+		[Fact]
+		public async Task ATruncatedArchiveFailsInsteadOfHanging()
+		{
+			string root = SetupTestSupport.NewDirectory();
+			var state = SetupTestSupport.NewState(root, new List<ProductComponent>(), false);
+			byte[] tar = Tar(("a.txt", '0', new byte[] { 1 }));
+			// Ends inside the file data, inside its padding and inside the closing zero blocks.
+			foreach (int length in new[] { 512, 600, 1100 })
+			{
+				var archive = new InstallerArchive(new MemoryStream(tar, 0, length));
+				Task extraction = Task.Run(() => archive.ExtractAsync(state, new ProgressReporterConsole()));
+				Assert.Same(extraction, await Task.WhenAny(extraction, Task.Delay(10000)));
+				await Assert.ThrowsAsync<EndOfStreamException>(() => extraction);
+			}
+			Directory.Delete(root, true);
+		}
 	}
 }

@@ -34,7 +34,7 @@ namespace Wellano.Common
             int countValue = Interlocked.Decrement(ref count);
             if (countValue == 0)
             {
-                taskCompletionSource.SetResult(true);
+                taskCompletionSource.TrySetResult(true);
             }
             else if(0 > countValue)
             {

@@ -40,7 +40,7 @@ namespace Wellano.Common
             // instead.
             if (bufferSize > MaxBufferSize)
             {
-                throw new ArgumentOutOfRangeException("The buffer cannot big bigger than 256MB");
+                throw new ArgumentOutOfRangeException(nameof(bufferSize), "The buffer cannot big bigger than 256MB");
             }
             Buffer = new byte[bufferSize];
             switch (endianness)

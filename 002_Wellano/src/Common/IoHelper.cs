@@ -27,8 +27,8 @@ namespace Wellano.Common
 		/// <exception cref="IOException"/>
 		public static void DeleteFileRetry(string fileName)
 		{
-			// After MaxTries failed attempts the loop ends without throwing, so a file still
-			// locked after about 500 ms stays and the caller is not told.
+			// The IOException of the last of MaxTries attempts is thrown, so a file still locked
+			// after about 500 ms is reported to the caller.
 			for (int i = 0; i < MaxTries; i++)
 			{
 				try
@@ -42,7 +42,7 @@ namespace Wellano.Common
 					// instead of retried.
 					throw;
 				}
-				catch (IOException)
+				catch (IOException) when (i + 1 < MaxTries)
 				{
 				}
 				catch (UnauthorizedAccessException)
@@ -91,8 +91,8 @@ namespace Wellano.Common
 		/// <exception cref="IOException"/>
 		public static async Task DeleteDirectoryRetryAsync(string dirName, bool recursive, CancellationToken cancellationToken)
 		{
-			// As with DeleteFileRetry, running out of tries returns silently; only a missing
-			// directory or cancellation escapes.
+			// As with DeleteFileRetry, the IOException of the last try escapes, as do a missing
+			// directory and cancellation.
 			for (int i = 0; i < MaxTries; i++)
 			{
 				try
@@ -100,7 +100,7 @@ namespace Wellano.Common
 					Directory.Delete(dirName, recursive);
 					break;
 				}
-				catch (IOException exc) when (!(exc is DirectoryNotFoundException))
+				catch (IOException exc) when (!(exc is DirectoryNotFoundException) && i + 1 < MaxTries)
 				{
 				}
 				catch (UnauthorizedAccessException)

@@ -116,13 +116,12 @@ namespace Wellano.Common
 
 				string oldName = elements[index].Name;
 
-				// The check is ordinal but the map ignores case, so a case-only rename still
-				// removes the old key and adds the new one. Any other name already in the map
-				// throws.
-				if (!newName.Equals(oldName, StringComparison.Ordinal))
+				// The map ignores case, so a case-only rename keeps its key. Any other name already
+				// in the map throws before the old name is removed.
+				if (!newName.Equals(oldName, StringComparison.OrdinalIgnoreCase))
 				{
-					namesToIndices.Remove(oldName);
 					namesToIndices.Add(newName, index);
+					namesToIndices.Remove(oldName);
 				}
 
 				elements[index] = value;

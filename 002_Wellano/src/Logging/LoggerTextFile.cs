@@ -69,6 +69,7 @@ namespace Wellano.Logging
         /// </summary>
         public void StartWithNewFile()
         {
+            this.CloseFile();
             DateTime timestamp = DateTime.UtcNow;
 
             bool created = false;

@@ -57,6 +57,7 @@ namespace Wellano.Setup
 					for (int read = 0; read < entry.Size;)
 					{
 						int readBytes = await stream.ReadAsync(file, read, entry.Size - read);
+						if (readBytes == 0) throw new EndOfStreamException("The archive ends inside " + entry.Name + ".");
 						read += readBytes;
 					}
 

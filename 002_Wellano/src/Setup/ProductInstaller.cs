@@ -109,7 +109,7 @@ namespace Wellano.Setup
 				string publicSetupFile = CopySetupToInstallationFolder();
 
 				// register uninstall
-				string args = publicSetupFile + " --uninstall";
+				string args = "\"" + publicSetupFile + "\" --uninstall";
 				RegistryHelper.CreateUninstallRegistryKey(name, version, State.RootInstallationDirectory,
 					publicSetupFile, args);
 

@@ -48,6 +48,7 @@ namespace Wellano.Setup
                 while (index < paddingCount)
                 {
                     int count = await this.stream.ReadAsync(paddingBuffer, index, paddingCount - index);
+                    if (count == 0) throw new EndOfStreamException("The archive ends inside a padding block.");
                     index += count;
                 }
 

@@ -37,11 +37,10 @@ namespace Wellano.Setup
         {
             int index = 0;
             byte[] buffer = new byte[TarArchive.BlockSize];
-            // A zero-byte read (end of stream) never advances index, so a truncated stream loops
-            // here.
             while (index < TarArchive.BlockSize)
             {
                 int count = await stream.ReadAsync(buffer, index, TarArchive.BlockSize - index);
+                if (count == 0) throw new EndOfStreamException("The archive ends inside a header block.");
                 index += count;
             }
 

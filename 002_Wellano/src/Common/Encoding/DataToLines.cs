@@ -60,7 +60,7 @@ namespace Wellano.Common.Encoding
         public IEnumerable<ArraySegment<T>> SplitCrLf(ArraySegment<T> segment)
         {
             currentSegment = segment;
-            pointer = 0;
+            pointer = segment.Offset - 1;
             var arrayCount = segment.Count;
 
             if (arrayCount == 0)
@@ -154,7 +154,7 @@ namespace Wellano.Common.Encoding
         public IEnumerable<ArraySegment<T>> SplitToken(ArraySegment<T> segment)
         {
             currentSegment = segment;
-            pointer = 0;
+            pointer = segment.Offset - 1;
             var arrayCount = segment.Count;
 
             if (arrayCount == 0)

@@ -358,7 +358,7 @@ namespace Wellano.Setup.Alteryx
             if (di.Name.Equals("bin", StringComparison.Ordinal))
             {
                 //this path is possible because the registry gives back the "bin" in the installation directory ...
-                return Directory.GetParent(directory).FullName;
+                return di.Parent.FullName;
             }
 
             //We assume everything is well

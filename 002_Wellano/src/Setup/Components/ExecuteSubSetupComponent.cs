@@ -90,8 +90,8 @@ namespace Wellano.Setup.Components
                 // begins.
                 setupProcess.BeginErrorReadLine();
 
-                // A sub setup still running after 30 seconds is killed and reported as failed.
-                if (!setupProcess.WaitForExit(30000))
+                // The sub setup runs until it exits; closing the wizard stops it.
+                if (!setupProcess.WaitForExit(System.Threading.Timeout.Infinite))
                 {
                     try
                     {

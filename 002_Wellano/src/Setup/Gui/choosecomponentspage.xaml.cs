@@ -45,7 +45,12 @@ namespace Wellano.Setup.Gui
             componentCheckBox.Checked   += (sender, args) => SetComponentSelection(true);
             componentCheckBox.Unchecked += (sender, args) => SetComponentSelection(false);
             foreach (var child in component.Children)
-                componentItem.Items.Add(await CreateTreeViewItemForComponentAsync(child));
+            {
+                var childItem = await CreateTreeViewItemForComponentAsync(child);
+                // A parent that starts unselected starts with its children disabled.
+                childItem.IsEnabled = component.IsSelected;
+                componentItem.Items.Add(childItem);
+            }
 
             return componentItem;
         }

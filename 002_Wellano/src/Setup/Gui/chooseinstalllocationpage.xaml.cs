@@ -47,11 +47,13 @@ namespace Wellano.Setup.Gui
         }
 
         /// <summary>
-        /// Checks the text as it would be after the keystroke and rejects input that would make it
-        /// invalid. Pasted or browsed text does not pass through here.
+        /// Checks the text as it would be after the keystroke and rejects input that would make a
+        /// valid path invalid. Pasted or browsed text does not pass through here.
         /// </summary>
         private void InstallationLocationTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
-            => e.Handled = !ValidatePath(InstallationLocationTextBox.Text + e.Text);
+            => e.Handled = ValidatePath(InstallationLocationTextBox.Text) && !ValidatePath(InstallationLocationTextBox.Text
+                .Remove(InstallationLocationTextBox.SelectionStart, InstallationLocationTextBox.SelectionLength)
+                .Insert(InstallationLocationTextBox.SelectionStart, e.Text));
 
         private void BrowseButton_Click(object sender, RoutedEventArgs e)
         {

@@ -114,10 +114,10 @@ internal sealed partial class VisualStudioPluginDestination : Wellano.Setup.Comp
 
 	private async Task PurgePreviousInstall(SetupState state, ProgressReporter reporter)
 	{
-		// This static field stays set after the purge, so later uninstall messages in the same
-		// process use the purge wording.
+		// This static field is reset after the purge, so a later uninstall uses its own wording.
 		action = "Purging the previous installation";
 		await UninstallAsync(state, reporter);
+		action = "Uninstallation";
 	}
 
 	public override async Task DetermineUnattendedDefaultIsSelectedAsync(SetupState state)
