@@ -42,8 +42,9 @@ namespace XUDataExtension
 					case "Int":
 					case "Short":
 					case "Byte":
-					case "Long":
 						return typeof(int);
+					case "Long":
+						return typeof(long);
 					case "ConvertedDate":
 						return typeof(DateTime);
 					case "Time":
@@ -129,10 +130,9 @@ namespace XUDataExtension
 					case "Int":
 					case "Short":
 					case "Byte":
-					case "Long":
-						// Long values outside the int range throw OverflowException, which the
-						// FormatException handler does not catch.
 						return int.Parse(input);
+					case "Long":
+						return long.Parse(input);
 					case "Decimal":
 					case "Double":
 						return AsDouble(input);

@@ -136,10 +136,16 @@ namespace XUDataExtension
         private void UpdateRuntimeParameters()
         {
             runtimeParameters = parent.UpdateRuntimeParameters();
-            // On failure the grids and the query text keep their previous contents.
+            // On failure the grids are emptied and the groups disabled; the query text keeps its
+            // previous contents.
             if (!runtimeParameters.WasSuccessful) {
                 var messages = BuildRefreshExtractionErrorMessage(runtimeParameters.Error);
                 DisplayErrorMessage(string.Join("\r\n", messages));
+                gridExtractionParameters.Rows.Clear();
+                gridConnectionParameters.Rows.Clear();
+                gridCustomParameters.Rows.Clear();
+                groupOptions.Enabled = false;
+                groupPreview.Enabled = false;
 
             } else {
 
@@ -272,9 +278,8 @@ namespace XUDataExtension
                 if (parameterized.Count > 0)
                     ShowDynamicParameterValuesFormAndApplyValuesIfNotCanceled(parameterized);
 
-                var reader = parent.Command.ExecuteReader(CommandBehavior.SingleResult) as RsDataReader;
-
-                DisplayPreview(reader);
+                using (var reader = parent.Command.ExecuteReader(CommandBehavior.SingleResult) as RsDataReader)
+                    DisplayPreview(reader);
             }
             catch (ApplicationException) { } //Since we cancel the preview by throwing an ApplicationException
             catch (Exception ex)
@@ -410,6 +415,7 @@ namespace XUDataExtension
         {
             if (e.KeyCode != Keys.Delete && e.KeyCode != Keys.Back) return;
             var grid = sender as DataGridView;
+            if (grid.CurrentCellAddress.Y < 0) return;
             var param = QueryParameterAtGridRow(grid, grid.CurrentCellAddress.Y);
 
             param.Behavior = ParameterBehavior.Default;

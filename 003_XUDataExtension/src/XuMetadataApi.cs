@@ -27,10 +27,10 @@ namespace XUDataExtension {
 		public const string DestinationName = "SqlServerReportingServices";
 		readonly string baseUrl;
 
-		string ExtractionName => CommandText.ExtractionName;
+		string ExtractionName => Uri.EscapeDataString( CommandText.ExtractionName );
 
 		/// <summary>
-		/// The query string is escaped here; other URLs insert ExtractionName unescaped.
+		/// The query string is escaped here; other URLs escape ExtractionName as a data string.
 		/// </summary>
 		public string QueryUrl => baseUrl + EscapeUriString();
 
@@ -69,9 +69,9 @@ namespace XUDataExtension {
 		{
 			get
 			{
-				// This reader is never disposed, so its response stream stays open.
-				var reader = streamProvider.GetStreamReader( StatusUrl );
-				return reader.ReadToEnd();
+				using (var reader = streamProvider.GetStreamReader( StatusUrl )) {
+					return reader.ReadToEnd();
+				}
 			}
 		}
 

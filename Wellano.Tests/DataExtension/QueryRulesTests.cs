@@ -90,14 +90,15 @@ namespace Wellano.Tests.DataExtension
 		{
 			object As(string type, string value) => new ExtractionColumn("c", "", type).AsType(value);
 
-			Assert.Equal(new object[] { 42, -1, 1.5, 2.0, new DateTime(2024, 1, 31), new DateTime(1970, 1, 1, 23, 5, 9), "x" },
-				new[] { As("Int", "42"), As("Long", "-1"), As("Decimal", "1.5"), As("Double", "2"), As("ConvertedDate", "2024-01-31"), As("Time", "23:05:09"), As("StringLengthMax", "x") });
+			Assert.Equal(new object[] { 42, 5000000000L, 1.5, 2.0, new DateTime(2024, 1, 31), new DateTime(1970, 1, 1, 23, 5, 9), "x" },
+				new[] { As("Int", "42"), As("Long", "5000000000"), As("Decimal", "1.5"), As("Double", "2"), As("ConvertedDate", "2024-01-31"), As("Time", "23:05:09"), As("StringLengthMax", "x") });
 			Assert.Equal(new byte[] { 0x0A, 0xFF }, As("ByteArrayLengthExact", "0aFF"));
 			Assert.All(new[] { "Int", "Decimal", "ConvertedDate", "Time" }, type => Assert.Null(As(type, "")));
 			Assert.Empty((byte[])As("ByteArrayLengthUnknown", ""));
 			Assert.Equal("", As("StringLengthMax", ""));
 			Assert.Throws<FormatException>(() => As("Int", "4x"));
 			Assert.Equal(typeof(string), new ExtractionColumn("c", "", "Unknown").Type);
+			Assert.Equal(typeof(long), new ExtractionColumn("c", "", "Long").Type);
 		}
 	}
 }

@@ -143,6 +143,12 @@ namespace Wellano.Tests.QueryDesigner
 				Assert.Equal("?name=Materials", query.Text);
 				Assert.Equal(ParameterBehavior.Default, grid[4, 0].Value);
 				Assert.Empty(Stored(designer).Parameters);
+
+				// A failed parameter load leaves no rows of the previous extraction to edit.
+				designer.Command.CommandText = "?name=Nope";
+				typeof(QueryDesignerControl).GetMethod("UpdateRuntimeParameters", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(designer.QueryDesigner, null);
+				Assert.Equal(0, grid.RowCount);
+				Assert.False(Find<GroupBox>(designer.QueryDesigner, "groupPreview").Enabled);
 			}
 		}
 
