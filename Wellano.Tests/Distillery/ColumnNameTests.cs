@@ -44,7 +44,7 @@ namespace Wellano.Tests.Distillery
         [InlineData(ColumnNameStyle.TextAndCode, "Material_MATNR", "MATNR", "Material", "")]
         public void HeadersSplitIntoTheirParts(ColumnNameStyle style, string header, string code, string text, string prefix)
         {
-            var parts = ColumnMappingUtils.GeColumnNameParts(new TestSettings { ColumnNameKind = style }, header);
+            var parts = ColumnMappingUtils.GetColumnNameParts(new TestSettings { ColumnNameKind = style }, header);
 
             Assert.Equal((code, text, prefix), (parts.Code, parts.Text, parts.Prefix));
         }
@@ -52,9 +52,9 @@ namespace Wellano.Tests.Distillery
         [Fact]
         public void HeadersOfAnotherStyleAreRejected()
         {
-            Assert.Throws<ColumnMappingNameStyleException>(() => ColumnMappingUtils.GeColumnNameParts(new TestSettings { ColumnNameKind = ColumnNameStyle.PrefixedCode }, "MATNR"));
-            Assert.Throws<ColumnMappingNameStyleException>(() => ColumnMappingUtils.GeColumnNameParts(new TestSettings { ColumnNameKind = ColumnNameStyle.CodeAndText }, "MATNR"));
-            Assert.Throws<NotSupportedException>(() => ColumnMappingUtils.GeColumnNameParts(new TestSettings { ColumnNameKind = ColumnNameStyle.Raw }, "MATNR"));
+            Assert.Throws<ColumnMappingNameStyleException>(() => ColumnMappingUtils.GetColumnNameParts(new TestSettings { ColumnNameKind = ColumnNameStyle.PrefixedCode }, "MATNR"));
+            Assert.Throws<ColumnMappingNameStyleException>(() => ColumnMappingUtils.GetColumnNameParts(new TestSettings { ColumnNameKind = ColumnNameStyle.CodeAndText }, "MATNR"));
+            Assert.Throws<NotSupportedException>(() => ColumnMappingUtils.GetColumnNameParts(new TestSettings { ColumnNameKind = ColumnNameStyle.Raw }, "MATNR"));
         }
     }
 }

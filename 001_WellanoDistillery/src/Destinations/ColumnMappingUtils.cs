@@ -29,7 +29,7 @@ namespace Wellano.Distillery.Destinations
         /// current style. The style must match the one the header was written with, or a mapping
         /// exception is thrown.
         /// </summary>
-        public static ColumnNameParts GeColumnNameParts(DestinationSettings settings, string columnHeader)
+        public static ColumnNameParts GetColumnNameParts(DestinationSettings settings, string columnHeader)
         {
             switch (settings.ColumnNameConverter.ColumnNameStyle)
             {
