@@ -40,8 +40,7 @@ namespace Wellano.SyntacticSugar
         public static Task WriteAsync<T>(this T s, ArraySegment<byte> bytes, CancellationToken cancellationToken)
             where T : Stream
         {
-            var a = bytes.Array;
-            return s.WriteAsync(a, bytes.Offset, bytes.Count, cancellationToken);
+            return s.WriteAsync(bytes.Array, bytes.Offset, bytes.Count, cancellationToken);
         }
     }
 }

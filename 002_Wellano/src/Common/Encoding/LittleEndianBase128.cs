@@ -71,7 +71,7 @@ namespace Wellano.Common.Encoding
         public static int Get7BitUint64OutputSize(in ulong uint64) =>
             1UL switch
             {
-                _ when uint64 < (UInt64)34359738368 =>
+                _ when uint64 < 34359738368 =>
                     1UL switch
                     {
                         _ when uint64 < (1 << 14) =>
@@ -84,14 +84,14 @@ namespace Wellano.Common.Encoding
                         _ when uint64 < (1 << 28) => 4,
                         _ => 5
                     },
-                _ when uint64 < (UInt64)562949953421312 =>
+                _ when uint64 < 562949953421312 =>
                     1UL switch
                     {
-                        _ when uint64 < (UInt64)4398046511104 => 6,
+                        _ when uint64 < 4398046511104 => 6,
                         _ => 7
                     },
-                _ when uint64 < (UInt64)72057594037927936 => 8,
-                _ when uint64 < (UInt64)9223372036854775808 => 9,
+                _ when uint64 < 72057594037927936 => 8,
+                _ when uint64 < 9223372036854775808 => 9,
                 _ => 10
             };
 
