@@ -11,11 +11,11 @@ namespace Wellano.Common
     {
         public static void RedirectToError(TextReader output)
         {
-            var line = new char[65536];
-            int lineBytes;
-            while ((lineBytes = output.Read(line, 0, line.Length)) != 0)
+            var buffer = new char[65536];
+            int charsRead;
+            while ((charsRead = output.Read(buffer, 0, buffer.Length)) != 0)
             {
-                Console.Error.Write(line, 0, lineBytes);
+                Console.Error.Write(buffer, 0, charsRead);
             }
         }
     }

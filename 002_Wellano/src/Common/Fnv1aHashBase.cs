@@ -33,7 +33,7 @@ namespace Wellano.Common
             // A default segment with a null array counts as zero bytes, so the loop body is never
             // reached with a null array.
             var bytesCount = bytesArray != null ? bytes.Count : 0;
-            for (int position = offset + bytesCount, i = offset; position > i; i++)
+            for (int end = offset + bytesCount, i = offset; end > i; i++)
             {
                 Append(bytesArray![i]);
             }
@@ -92,18 +92,18 @@ namespace Wellano.Common
             // Two alternating buffers are needed because the next read starts before the current
             // segment is hashed; one buffer would be overwritten while still in use.
             var doubleBuffer = new[] { new byte[4096], new byte[4096] };
-            var offset = 0;
+            var bufferIndex = 0;
             return await GetHash(GetBytes);
             async Task<ArraySegment<byte>> GetBytes()
             {
                 var readValue = await stream.ReadAsync(
-                        doubleBuffer[offset],
+                        doubleBuffer[bufferIndex],
                         0,
                         doubleBuffer[0].Length,
                         cancellationToken);
-                var buffer = new ArraySegment<byte>(doubleBuffer[offset], 0, readValue);
+                var buffer = new ArraySegment<byte>(doubleBuffer[bufferIndex], 0, readValue);
                 // Switches buffers for the next read so it never lands in the buffer being hashed.
-                offset = offset == 0 ? 1 : 0;
+                bufferIndex = bufferIndex == 0 ? 1 : 0;
                 return buffer;
             }
         }

@@ -110,8 +110,8 @@ namespace Wellano.Common
 			int exponentStart = length;
 			for (int i = length - 1; i >= 0; i--)
 			{
-				char ccc = str[i];
-				if (ccc is 'e' or 'E')
+				char character = str[i];
+				if (character is 'e' or 'E')
 				{
 					// The sign is skipped, so exponentStart points at the first digit; "1e+05"
 					// gives exponentStart 3 and a length of 2.

@@ -12,14 +12,14 @@ namespace Wellano.Common
 				return value;
 			}
 
-			int length = value.Length - 1;
+			int lastIndex = value.Length - 1;
 
-			for (int i = length; 0 <= i; i--)
+			for (int i = lastIndex; 0 <= i; i--)
 			{
 				if (' ' != value[i])
 				{
 					// No trailing spaces, so the original instance is returned without copying.
-					if (i >= length) return value;
+					if (i >= lastIndex) return value;
 					return value.Substring(0, i + 1);
 				}
 			}

@@ -69,9 +69,9 @@ namespace Wellano.Common.Encoding
             }
 
             var array = segment.Array;
-            var emptyBeginning = segment.Offset;
-            var arrayEnd = checked(emptyBeginning + arrayCount - 1);
-            var j = emptyBeginning;
+            var lineStart = segment.Offset;
+            var arrayEnd = checked(lineStart + arrayCount - 1);
+            var j = lineStart;
             T current;
 
             while (arrayEnd >= j)
@@ -86,34 +86,33 @@ namespace Wellano.Common.Encoding
 
                     // The length excludes the CR: for example, with the segment starting at 0,
                     // "ab\r\n" has its LF at 3, which gives a length of 3 - 1 - 0 = 2.
-                    var lineEnd = j == emptyBeginning ? 0 : j - 1 - emptyBeginning;
+                    var lineLength = j == lineStart ? 0 : j - 1 - lineStart;
 
                     // Buffered data from earlier input means this line started before this
                     // segment, so the new part is added to it and the whole line is returned as
                     // one new array.
                     if (readBuffer.ElementsCount > 0)
                     {
-                        var n = new ArraySegment<T>(array, emptyBeginning, lineEnd);
-                        readBuffer.CopyToBuffer(n);
+                        readBuffer.CopyToBuffer(new ArraySegment<T>(array, lineStart, lineLength));
                         var buffered = readBuffer.Flush();
                         // When the CR was the last element of the previous input it sits in the
                         // buffer, so it is dropped here.
-                        var countWithoutCr = j == segment.Offset && buffered.Count > 0
+                        var lineWithoutCr = j == segment.Offset && buffered.Count > 0
                             ? new T[buffered.Count - 1]
                             : new T[buffered.Count];
 
-                        if (countWithoutCr.Length != 0)
+                        if (lineWithoutCr.Length != 0)
                         {
                             // BlockCopy counts in bytes, so the element count is scaled by
                             // TokenSize.
-                            Buffer.BlockCopy(buffered.Array, buffered.Offset, countWithoutCr, 0, countWithoutCr.Length * TokenSize);
+                            Buffer.BlockCopy(buffered.Array, buffered.Offset, lineWithoutCr, 0, lineWithoutCr.Length * TokenSize);
                         }
 
-                        yield return new ArraySegment<T>(countWithoutCr);
+                        yield return new ArraySegment<T>(lineWithoutCr);
                     }
-                    else if (lineEnd > 0)
+                    else if (lineLength > 0)
                     {
-                        yield return new ArraySegment<T>(array, emptyBeginning, lineEnd);
+                        yield return new ArraySegment<T>(array, lineStart, lineLength);
                     }
                     else
                     {
@@ -122,19 +121,19 @@ namespace Wellano.Common.Encoding
                     }
 
                     // The next line starts right after the LF.
-                    emptyBeginning = j + 1;
+                    lineStart = j + 1;
                 }
 
                 previous = current;
                 j++;
             }
 
-            var remainingArrayLength = checked(arrayEnd - emptyBeginning + 1);
+            var remainingArrayLength = checked(arrayEnd - lineStart + 1);
 
             // Any elements after the last line end wait in the buffer until a later call or Flush.
             if (remainingArrayLength > 0)
             {
-                readBuffer.CopyToBuffer(new ArraySegment<T>(array, emptyBeginning, remainingArrayLength));
+                readBuffer.CopyToBuffer(new ArraySegment<T>(array, lineStart, remainingArrayLength));
             }
         }
 
@@ -163,9 +162,9 @@ namespace Wellano.Common.Encoding
             }
 
             var array = segment.Array;
-            var emptyBeginning = segment.Offset;
-            var arrayEnd = checked(emptyBeginning + arrayCount - 1);
-            var j = emptyBeginning;
+            var lineStart = segment.Offset;
+            var arrayEnd = checked(lineStart + arrayCount - 1);
+            var j = lineStart;
 
             while (arrayEnd >= j)
             {
@@ -178,25 +177,24 @@ namespace Wellano.Common.Encoding
 
                     // For example, with the segment starting at 0, "ab;" has its delimiter at 2,
                     // which gives a length of 2.
-                    var lineEnd = j == 0 && emptyBeginning == 0 ? 0 : j - emptyBeginning;
+                    var lineLength = j == 0 && lineStart == 0 ? 0 : j - lineStart;
 
                     if (readBuffer.ElementsCount > 0)
                     {
-                        var n = new ArraySegment<T>(array, emptyBeginning, lineEnd);
-                        readBuffer.CopyToBuffer(n);
+                        readBuffer.CopyToBuffer(new ArraySegment<T>(array, lineStart, lineLength));
                         var buffered = readBuffer.Flush();
-                        var countWithoutToken = new T[buffered.Count];
+                        var lineWithoutToken = new T[buffered.Count];
 
-                        if (countWithoutToken.Length != 0)
+                        if (lineWithoutToken.Length != 0)
                         {
-                            Buffer.BlockCopy(buffered.Array, buffered.Offset, countWithoutToken, 0, countWithoutToken.Length * TokenSize);
+                            Buffer.BlockCopy(buffered.Array, buffered.Offset, lineWithoutToken, 0, lineWithoutToken.Length * TokenSize);
                         }
 
-                        yield return new ArraySegment<T>(countWithoutToken);
+                        yield return new ArraySegment<T>(lineWithoutToken);
                     }
-                    else if (lineEnd > 0)
+                    else if (lineLength > 0)
                     {
-                        yield return new ArraySegment<T>(array, emptyBeginning, lineEnd);
+                        yield return new ArraySegment<T>(array, lineStart, lineLength);
                     }
                     else
                     {
@@ -204,18 +202,18 @@ namespace Wellano.Common.Encoding
                         yield return emptySegment;
                     }
 
-                    emptyBeginning = j + 1;
+                    lineStart = j + 1;
                 }
 
                 previous = unit;
                 j++;
             }
 
-            var remainingArrayLength = checked(arrayEnd - emptyBeginning + 1);
+            var remainingArrayLength = checked(arrayEnd - lineStart + 1);
 
             if (remainingArrayLength > 0)
             {
-                readBuffer.CopyToBuffer(new ArraySegment<T>(array, emptyBeginning, remainingArrayLength));
+                readBuffer.CopyToBuffer(new ArraySegment<T>(array, lineStart, remainingArrayLength));
             }
         }
 
