@@ -88,11 +88,11 @@ namespace Wellano.Logging
             string source,
             string message)
         {
-            var s = startedAt.ToUniversalTime();
+            var utcStartedAt = startedAt.ToUniversalTime();
             // Elapsed is the gap between the two instants, e.g. start 10:00:00 and timestamp
             // 10:01:30.5 give 00:01:30.500.
-            var e = timestamp.ToUniversalTime() - s;
-            return new LogEntry(s, e, level, source, message);
+            var elapsed = timestamp.ToUniversalTime() - utcStartedAt;
+            return new LogEntry(utcStartedAt, elapsed, level, source, message);
         }
 
         public override string ToString()
@@ -174,12 +174,11 @@ namespace Wellano.Logging
                 throw ParseException;
             }
 
-            char c = c16;
             if
-                ('D' != c
-                && 'E' != c
-                && 'I' != c
-                && 'W' != c)
+                ('D' != c16
+                && 'E' != c16
+                && 'I' != c16
+                && 'W' != c16)
             {
                 throw ParseException;
             }
@@ -220,7 +219,7 @@ namespace Wellano.Logging
 
             // The level letter is cast straight to LogLevel, so its values must equal these
             // characters.
-            var level = (LogLevel) c;
+            var level = (LogLevel) c16;
 
             ArraySegment<char>? source = 0 < (entryLength = delimiterIndex - sourceOffset)
                 ? new ArraySegment<char>(chars, sourceOffset, entryLength)

@@ -14,15 +14,8 @@ namespace Wellano.Logging
 
         public ILog WithoutSource => this.log;
 
-        /// <summary>
-        /// A readonly struct constructor must assign every field before returning; the final
-        /// assignments win.
-        /// </summary>
         public LogWithSource(in ILog log, in string source)
         {
-            this.log = new NullLogger();
-            this.source = string.Empty;
-
             this.log = log;
             this.source = source;
         }

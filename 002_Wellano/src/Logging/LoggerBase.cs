@@ -110,13 +110,13 @@ namespace Wellano.Logging
 
             // True when there is no message; then the exception's type name stands in as the error
             // line.
-            var hasMessage = string.IsNullOrEmpty(message);
+            var isMessageEmpty = string.IsNullOrEmpty(message);
 
             lock (this.appendLock)
             {
                 var utcNow = DateTime.UtcNow;
 
-                if (hasMessage)
+                if (isMessageEmpty)
                 {
                     this.AppendUnchecked(this.NewEntry(utcNow, LogLevel.Error, source, exception.GetType().FullName));
                 }
