@@ -48,7 +48,7 @@ namespace Wellano.Distillery.Destinations
                     prefix = columnHeader.Split(new[] { prefixDelimiter }, 2)[0];
                     // The code is the text between the first and second '~'. For "A~B~C" the
                     // prefix is "A" and the code is "B", so "C" is dropped.
-                    return new ColumnNameParts(columnHeader.Split(new char[] { '~' })[1], string.Empty, prefix);
+                    return new ColumnNameParts(columnHeader.Split(new char[] { prefixDelimiter })[1], string.Empty, prefix);
                 case ColumnNameStyle.CodeAndText:
                 case ColumnNameStyle.TextAndCode:
                     var columnSeparator = DestinationSettings.ColumnNameConverterSeparator;
