@@ -106,11 +106,11 @@ namespace Wellano.Distillery.Destinations
             {
                 case "columnNameKind":
                 {
-                    var   sImageMode = reader.ReadString();
+                    var   styleName  = reader.ReadString();
                     // An unknown or missing style name falls back to the enum default instead of
                     // failing the load.
-                    var   ok         = Enum.TryParse( sImageMode, out ColumnNameStyle imageMode );
-                    ColumnNameKind = ok ? imageMode : default;
+                    var   ok         = Enum.TryParse( styleName, out ColumnNameStyle columnNameStyle );
+                    ColumnNameKind = ok ? columnNameStyle : default;
                 
                     break;
                 }
