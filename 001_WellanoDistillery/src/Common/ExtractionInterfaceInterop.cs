@@ -13,8 +13,7 @@ namespace Wellano.Distillery.Common
         public static IList<ResultColumn> KernelMetadataToResultColumns(Kernel.DataTableMetadata metadata, ColumnNameConverter columnNameConverter)
         {
             // The table name is used as the column name prefix.
-            var resultColumns = KernelMetadataToResultColumns(metadata, metadata.TableName, columnNameConverter);
-            return resultColumns;
+            return KernelMetadataToResultColumns(metadata, metadata.TableName, columnNameConverter);
         }
 
         /// <summary>

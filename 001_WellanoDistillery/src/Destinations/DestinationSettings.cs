@@ -68,9 +68,7 @@ namespace Wellano.Distillery.Destinations
         {
             if( NameConverter != null )
             {
-                var nameConverter = NameConverter;
-                string nameSuffix = NameSuffix;
-                NameGenerator = new NameGenerator( nameConverter, sapObjectName, extractionName, nameSuffix );
+                NameGenerator = new NameGenerator( NameConverter, sapObjectName, extractionName, NameSuffix );
             }
         }
 
