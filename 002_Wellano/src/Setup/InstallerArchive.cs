@@ -40,8 +40,8 @@ namespace Wellano.Setup
 				{
 					// Progress is the fraction of the archive stream consumed, e.g. position 500
 					// of 2000 reports 0.25.
-					double threshold = (double)stream.Position / stream.Length;
-					progressReporter.Report("Extracting " + entry.Name + "...", threshold);
+					double progress = (double)stream.Position / stream.Length;
+					progressReporter.Report("Extracting " + entry.Name + "...", progress);
 
 					string subdirectory = Path.GetDirectoryName(entry.Name);
 

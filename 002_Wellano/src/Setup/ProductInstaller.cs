@@ -267,8 +267,8 @@ namespace Wellano.Setup
 				// Product-specific removal runs before the components, which go in reverse order.
 				await UninstallInternalAsync();
 
-				IEnumerable<ProductComponent> componentsToUnintstall = State.Components.Reverse();
-				foreach (ProductComponent component in componentsToUnintstall)
+				IEnumerable<ProductComponent> componentsToUninstall = State.Components.Reverse();
+				foreach (ProductComponent component in componentsToUninstall)
 				{
 					await UninstallComponentAsync(component);
 				}

@@ -84,12 +84,10 @@ namespace Wellano.Setup
 
             // An administrator never needs more elevation; otherwise one reason is enough, such as
             // an unwritable root directory.
-            bool administratorPrivilegesRequired = !PrivilegeChecker.IsAdministrator() &&
-                                                   (!canWriteToRootDirectory ||
-                                                    anySelectedComponentRequiresElevation ||
-                                                    specificElevationRequired);
-
-            return administratorPrivilegesRequired;
+            return !PrivilegeChecker.IsAdministrator() &&
+                   (!canWriteToRootDirectory ||
+                    anySelectedComponentRequiresElevation ||
+                    specificElevationRequired);
         }
 
         public override void WriteJsonFields(JsonWriter writer)

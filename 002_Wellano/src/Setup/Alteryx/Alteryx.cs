@@ -271,24 +271,24 @@ namespace Wellano.Setup.Alteryx
         /// </summary>
         private string ReadPathFromUninstallRoot(IRegistryKey root, bool wow64)
         {
-            using (var subkey64 =
+            using (var uninstallKey =
                 root.OpenSubKey(wow64
                     ? @"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\"
                     : @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\"))
             {
-                if (subkey64 == null)
+                if (uninstallKey == null)
                 {
                     return null;
                 }
 
-                var names = subkey64.GetSubKeyNames();
+                var names = uninstallKey.GetSubKeyNames();
                 foreach (var name in names)
                 {
                     // Enumeration order decides which install is used when several Alteryx entries
                     // match.
                     if (name.StartsWith("Alteryx"))
                     {
-                        using (var alteryxKey = subkey64.OpenSubKey(name))
+                        using (var alteryxKey = uninstallKey.OpenSubKey(name))
                         {
                             var location = alteryxKey?.GetValue("InstallLocation");
                             if (location is string && DefaultSettingsFileExists(location.ToString()))

@@ -58,11 +58,11 @@ namespace Wellano.Setup.Gui
         private void BrowseButton_Click(object sender, RoutedEventArgs e)
         {
             using var dialog          = new WpfFolderBrowserDialog { ShowNewFolderButton = true, Description = "Select a path for installation" };
-            var       windowIshOrNull = Window.GetWindow(this);
+            var       owner           = Window.GetWindow(this);
             // Parented to the owning window when there is one, so the dialog stays in front of the
             // wizard.
-            var setState = windowIshOrNull != null ? dialog.ShowDialog(windowIshOrNull) : dialog.ShowDialog();
-            if (setState)
+            var isPathSelected = owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
+            if (isPathSelected)
                 InstallationLocationTextBox.Text = dialog.SelectedPath;
         }
     }
