@@ -34,13 +34,13 @@ namespace Wellano.Distillery.Common
             writer.WriteArrayStart();
             if (ColumnInformation.Count > 0)
             {
-                ResultColumn i = ColumnInformation[0];
-                i.WriteJson(writer);
+                ResultColumn column = ColumnInformation[0];
+                column.WriteJson(writer);
                 for (int j = 1; j < ColumnInformation.Count; ++j)
                 {
-                    i = ColumnInformation[j];
+                    column = ColumnInformation[j];
                     writer.WriteNewMemberOrElement();
-                    i.WriteJson(writer);
+                    column.WriteJson(writer);
                 }
             }
             writer.WriteArrayEnd();
