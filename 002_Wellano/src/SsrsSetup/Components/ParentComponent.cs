@@ -8,8 +8,8 @@ namespace SsrsSetup.Components
 {
 	internal class ParentComponent : ProductComponent
 	{
-		public ParentComponent(string name, IEnumerable<ProductComponent> visualStudioComponents)
-			: base(name, true, false, visualStudioComponents.ToList())
+		public ParentComponent(string name, IEnumerable<ProductComponent> children)
+			: base(name, true, false, children.ToList())
 		{
 		}
 
@@ -21,9 +21,7 @@ namespace SsrsSetup.Components
 			}
 			else
 			{
-				// True means no instance exists; the name "found" does not match that meaning.
-				bool found = NoInstancesWereDetected(state);
-				if (found)
+				if (NoInstancesWereDetected(state))
 				{
 					// Setup is cancelled only on install when every ParentComponent has no
 					// children, i.e. no target was detected.

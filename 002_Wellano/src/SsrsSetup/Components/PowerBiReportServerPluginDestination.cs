@@ -136,12 +136,12 @@ namespace SsrsSetup.Components
         private static void CopyDll(string filename, string path)
         {
             string resName = "SsrsSetup.Resources." + filename;
-            MemoryStream _memoryStream = new MemoryStream();
+            MemoryStream memoryStream = new MemoryStream();
 
             using (Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(resName))
             {
-                resource.CopyTo(_memoryStream);
-                var bytes = _memoryStream.ToArray();
+                resource.CopyTo(memoryStream);
+                var bytes = memoryStream.ToArray();
                 File.WriteAllBytes(path, bytes);
             }
         }

@@ -22,12 +22,12 @@ namespace SsrsSetup.Helpers
 					}
 					// Skips the default (unnamed) value and any value that is not a non-empty
 					// string.
-					if (!(key.GetValue(valueName) is string valueValue)
-						|| string.IsNullOrEmpty(valueValue))
+					if (!(key.GetValue(valueName) is string value)
+						|| string.IsNullOrEmpty(value))
 					{
 						continue;
 					}
-					yield return valueValue!;
+					yield return value;
 				}
 			}
 		}

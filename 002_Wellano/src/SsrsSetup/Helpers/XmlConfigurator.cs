@@ -16,9 +16,9 @@ namespace SsrsSetup.Helpers
 		/// <summary>
 		/// Loads the whole file at construction, so a missing file or malformed XML fails here.
 		/// </summary>
-		protected XmlConfigurator(IFileHelper environment, string filename)
+		protected XmlConfigurator(IFileHelper fileSystem, string filename)
 		{
-			fileSystem = environment;
+			this.fileSystem = fileSystem;
 			Filename = filename;
 
 			Document = new XmlDocument();
