@@ -89,18 +89,18 @@ namespace Wellano.Distillery.Destinations
         private (uint mapped, uint notMapped) AutoMap()
         {
             uint mapped = 0, notMapped = 0;
-            foreach (var colMap in dataContext.ColumnMappingRowsWindow)
+            foreach (var row in dataContext.ColumnMappingRowsWindow)
             {
                 // When several source columns share a name, the first one is used.
-                if (sourceColumns.FirstOrDefault(sapColumn => sapColumn.Name == colMap.DestinationColumn.Name) is { } column)
+                if (sourceColumns.FirstOrDefault(sapColumn => sapColumn.Name == row.DestinationColumn.Name) is { } column)
                 {
                     mapped++;
-                    colMap.SourceColumn = column;
+                    row.SourceColumn = column;
                 }
                 else
                 {
                     notMapped++;
-                    colMap.SourceColumn = null; // Not mapped
+                    row.SourceColumn = null; // Not mapped
                 }
             }
 
