@@ -68,13 +68,11 @@ namespace XUDataExtension
             // still yielded; the loop then ends.
             do
             {
-                var begin = 0;
-                var readBytes = count = stream.Read(buffer: readBuffer, offset: 0, count: 65536);
+                count = stream.Read(buffer: readBuffer, offset: 0, count: readBuffer.Length);
 
-                if (begin < readBytes)
+                if (count > 0)
                 {
-                    var bytes = new ArraySegment<byte>(readBuffer, 0, count);
-                    reader.Feed(bytes);
+                    reader.Feed(new ArraySegment<byte>(readBuffer, 0, count));
                 }
                 else
                 {
@@ -97,8 +95,8 @@ namespace XUDataExtension
 
         public int GetOrdinal(string fieldName)
         {
-            var member = fields.FirstOrDefault(member => member.Name == fieldName);
-            return member != null ? fields.IndexOf(member) : -1;
+            var column = fields.FirstOrDefault(field => field.Name == fieldName);
+            return column != null ? fields.IndexOf(column) : -1;
         }
 
         public Type GetFieldType(int fieldIndex) => fieldIndex < fields.Count ? fields[fieldIndex].Type : typeof(string);
