@@ -34,7 +34,7 @@ namespace XUDataExtension
 			// report value. The result is "?name=Sales&a=1". Empty assignments are dropped, so no
 			// stray "&" appears. Values are appended as they stand, without escaping.
 			StringBuilder builder = new StringBuilder("?name=" + ExtractionName, 64);
-			IEnumerable<string> assignments = from param in parameters.Values where param.Behavior != ParameterBehavior.Default select collection == null ? param.ToQueryStringPreview() : param.ToQueryString(collection) into param where param != string.Empty select param;
+			IEnumerable<string> assignments = from param in parameters.Values where param.Behavior != ParameterBehavior.Default select collection == null ? param.ToQueryStringPreview() : param.ToQueryString(collection) into assignment where assignment != string.Empty select assignment;
 			foreach (string assignment in assignments)
 			{
 				builder.Append('&').Append(assignment);

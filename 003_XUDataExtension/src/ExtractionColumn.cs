@@ -164,8 +164,7 @@ namespace XUDataExtension
 		{
 			// Parsing with the "en" culture makes "." the decimal separator whatever the server
 			// culture is, so "1.5" gives 1.5.
-			var invariantCulture = new CultureInfo("en");
-			return double.Parse(input, invariantCulture);
+			return double.Parse(input, new CultureInfo("en"));
 		}
 
 		private static object AsTime(string input)
