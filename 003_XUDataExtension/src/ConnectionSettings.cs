@@ -46,10 +46,9 @@ namespace XUDataExtension
         }
         private static Dictionary<string, string> ConnectionStringToDictionary(string connectionString)
         {
-            var accum = new Dictionary<string, string>();
             return connectionString.Split(';')
                 .Select(NameValuePairsOrError)
-                .Aggregate(accum, AddToDictionary);
+                .Aggregate(new Dictionary<string, string>(), AddToDictionary);
         }
 
         private static Dictionary<string, string> AddToDictionary(Dictionary<string, string> dict, string[] pair)

@@ -76,12 +76,10 @@ namespace XUDataExtension {
 
 		string GetErrorMsgFromException(Exception e, string uri)
 		{
-			string message =
-				string.Join(Environment.NewLine,
+			return string.Join(Environment.NewLine,
 					$"Error sending request: {e.Message} ({e.GetType()}). Requested URL: {uri}",
 					"The following authentication properties have been used: " + UserDetails(),
 					e.StackTrace);
-			return message;
 		}
 
 		HttpResponseMessage SendRequest( string uri )
