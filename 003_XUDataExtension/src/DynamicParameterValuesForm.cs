@@ -59,21 +59,21 @@ namespace XUDataExtension
             grid.Rows.Clear();
             FillQueryParametersDictionaryAndDataParameterCollection(runtimeParameters);
 
-            foreach (var p in queryParameters.Keys)
+            foreach (var name in queryParameters.Keys)
             {
                 var row = new DataGridViewRow();
 
                 row.Cells.Add(
                     new DataGridViewTextBoxCell
                     {
-                        Value = p
+                        Value = name
                     }
                 );
 
                 row.Cells.Add(
                     new DataGridViewTextBoxCell
                     {
-                        Value = ParameterUsages(queryParameters[p])
+                        Value = ParameterUsages(queryParameters[name])
                     }
                 );
 
@@ -87,7 +87,7 @@ namespace XUDataExtension
                 grid.Rows.Add(row);
                 // The empty starting value is validated so that invalid rows show errors as soon
                 // as the dialog opens.
-                ValidateParameters(grid.RowCount - 1, p, string.Empty);
+                ValidateParameters(grid.RowCount - 1, name, string.Empty);
             }
         }
 

@@ -103,8 +103,8 @@ namespace XUDataExtension
             // Handle calls the predicate for each inner exception, and returning true marks every
             // one as handled. Each inner exception adds one line with its type name, while any
             // other exception adds only its message.
-            if (e is AggregateException re) {
-                re.Handle((exception) => {
+            if (e is AggregateException aggregate) {
+                aggregate.Handle((exception) => {
                     messages.Add($"{exception.GetType().Name}: {exception.Message}");
                     return true;
                 });
@@ -278,7 +278,7 @@ namespace XUDataExtension
                 if (parameterized.Count > 0)
                     ShowDynamicParameterValuesFormAndApplyValuesIfNotCanceled(parameterized);
 
-                using (var reader = parent.Command.ExecuteReader(CommandBehavior.SingleResult) as RsDataReader)
+                using (var reader = parent.Command.ExecuteReader(CommandBehavior.SingleResult))
                     DisplayPreview(reader);
             }
             catch (ApplicationException) { } //Since we cancel the preview by throwing an ApplicationException
