@@ -108,9 +108,7 @@ namespace XUDataExtension
 
 		private static CommandTextJson ReadJson(string input)
 		{
-			var sr = new StringReader(input);
-			var reader = new JsonReader(sr);
-			return reader.ReadObject<CommandTextJson>();
+			return new JsonReader(new StringReader(input)).ReadObject<CommandTextJson>();
 		}
 	}
 }

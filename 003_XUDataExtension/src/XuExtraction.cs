@@ -85,8 +85,8 @@ namespace XUDataExtension {
 	/// <summary>Information about a particular run of an Extraction.</summary>
 	public class XuExtractionLatestRun : JsonSerializableObject {
 		/// <summary>
-		///         Time it took to run the Extraction, or <code>null</code> if not known
-		///     </summary>
+		/// Time it took to run the Extraction, or <code>null</code> if not known
+		/// </summary>
 		public TimeSpan? Duration { get; private set; }
 
 		/// <summary>Number of rows processed during the run.</summary>
