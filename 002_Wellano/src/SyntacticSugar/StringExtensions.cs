@@ -59,11 +59,11 @@ namespace Wellano.SyntacticSugar
                 formatString,
                 CultureInfo.InvariantCulture,
                 DateTimeStyles.AssumeUniversal,
-                out var p);
+                out var parsed);
 
-            // On failure p is DateTime.MinValue, so dt holds MinValue converted to UTC and must be
-            // ignored when false is returned.
-            dt = p.ToUniversalTime();
+            // On failure parsed is DateTime.MinValue, so dt holds MinValue converted to UTC and must
+            // be ignored when false is returned.
+            dt = parsed.ToUniversalTime();
             return ret;
         }
 
@@ -77,10 +77,10 @@ namespace Wellano.SyntacticSugar
                 formatString,
                 CultureInfo.InvariantCulture,
                 DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeLocal,
-                out var p);
+                out var parsed);
 
             // The value is already UTC from AdjustToUniversal, so this call leaves it unchanged.
-            dt = p.ToUniversalTime();
+            dt = parsed.ToUniversalTime();
             return ret;
         }
     }
