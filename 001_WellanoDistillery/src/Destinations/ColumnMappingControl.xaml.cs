@@ -46,7 +46,7 @@ namespace Wellano.Distillery.Destinations
         /// </summary>
         public void Initialize(DestinationSettings settings, IEnumerable<ResultColumn>? columnMetadata, IDestinationColumnMappable destinationDefinition)
         {
-            this.destinationDefinition = destinationDefinition ?? throw new ArgumentNullException(nameof(destinationDefinition)); ;
+            this.destinationDefinition = destinationDefinition ?? throw new ArgumentNullException(nameof(destinationDefinition));
             Initialize(settings, columnMetadata);
         }
 
