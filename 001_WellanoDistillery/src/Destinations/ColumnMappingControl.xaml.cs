@@ -94,18 +94,18 @@ namespace Wellano.Distillery.Destinations
         /// </summary>
         private void CheckDuplicatedColumns(IEnumerable<ResultColumn> resultColumns)
         {
-            var duplicatedIndexesList = resultColumns
+            var duplicatedColumnNames = resultColumns
                                         .GroupBy(entityColumn => entityColumn.Name)
                                         .Where(groupedCol => groupedCol.Count() > 1)
                                         .Select(filteredCols => new { Count = filteredCols.Count(), filteredCols.Key })
                                         .ToList();
 
-            if(duplicatedIndexesList.Any())
+            if(duplicatedColumnNames.Any())
             {
                 var duplicatedColumnList = string.Empty;
-                foreach(var duplicatedList in duplicatedIndexesList)
+                foreach(var duplicate in duplicatedColumnNames)
                 {
-                    duplicatedColumnList += $"[{duplicatedList.Key}] ({duplicatedList.Count}x), ";
+                    duplicatedColumnList += $"[{duplicate.Key}] ({duplicate.Count}x), ";
                 }
                 throw new ColumnMappingAmbiguousNameException($"Duplicated column names were found in the destination file/entity, please rename them before proceeding with the mapping: {duplicatedColumnList}");
             }
