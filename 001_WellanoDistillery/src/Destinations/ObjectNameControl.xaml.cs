@@ -43,9 +43,9 @@ namespace Wellano.Distillery.Destinations
 				: CustomRB.IsChecked == true ? ObjectNamingMode.Custom : ObjectNamingMode.ExtractionName;
 			try
 			{
-				// The cast requires Initialize to have set the DataContext. The preview uses the
+				// The cast above requires Initialize to have set the DataContext. The preview uses the
 				// current time, so a timestamp shows the moment of the change.
-				ExtractionName.Text = ((NameGenerator) DataContext).GenerateName(DateTime.Now);
+				ExtractionName.Text = nameGenerator.GenerateName(DateTime.Now);
 				ExtractionName.ToolTip = ExtractionName.Text;
 
 				ClearScriptError();
@@ -54,7 +54,7 @@ namespace Wellano.Distillery.Destinations
 			{
 				// Only script evaluation errors are caught, and the message replaces the preview
 				// text.
-				ShowScriptError($"{exception.Message}");
+				ShowScriptError(exception.Message);
 			}
 		}
 
