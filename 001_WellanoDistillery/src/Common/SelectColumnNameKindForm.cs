@@ -33,7 +33,7 @@ namespace Wellano.Distillery.Common
 		/// Fires only on user picks, not when Initialize sets SelectedIndex, so loading never
 		/// writes back.
 		/// </summary>
-		private void comboBox1_SelectionChangeCommitted(object sender, EventArgs e)
+		private void cbbColumnNameStyle_SelectionChangeCommitted(object sender, EventArgs e)
 		{
 			destinationSettings.ColumnNameKind = (ColumnNameStyle)cbbColumnNameStyle.SelectedIndex;
 		}
@@ -83,7 +83,7 @@ namespace Wellano.Distillery.Common
 			this.cbbColumnNameStyle.Name = "cbbColumnNameStyle";
 			this.cbbColumnNameStyle.Size = new Size(368, 28);
 			this.cbbColumnNameStyle.TabIndex = 0;
-			this.cbbColumnNameStyle.SelectionChangeCommitted += new System.EventHandler(this.comboBox1_SelectionChangeCommitted);
+			this.cbbColumnNameStyle.SelectionChangeCommitted += new System.EventHandler(this.cbbColumnNameStyle_SelectionChangeCommitted);
 			// 
 			// SelectColumnNameKindForm
 			// 
