@@ -29,14 +29,14 @@ namespace Wellano.Distillery.Destinations
         /// </exception>
         public static string ConvertCharacterString(object value)
         {
-            if (!(value is string ret))
+            if (!(value is string stringValue))
             {
                 // Non-string values go through Convert.ToString, so null yields an empty string
                 // and DBNull yields an empty string as well, with no exception.
                 return System.Convert.ToString(value);
             }
 
-            return ret;
+            return stringValue;
         }
 
         /// <summary>
@@ -66,11 +66,11 @@ namespace Wellano.Distillery.Destinations
             {
                 // Only an already boxed decimal is accepted; a boxed double or int is rejected
                 // rather than widened.
-                if (!(value is decimal ret))
+                if (!(value is decimal decimalValue))
                 {
                     throw new ArgumentException("Cannot convert", nameof(value));
                 }
-                return ret;
+                return decimalValue;
             }
 
             // Compares against the object itself, so only a string that is exactly empty maps to
@@ -98,17 +98,17 @@ namespace Wellano.Distillery.Destinations
         {
             if (!(value is string valueString))
             {
-                if (!(value is int ret))
+                if (!(value is int intValue))
                 {
                     // Accepts only exact boxed int or short; a long or a byte throws even if it
                     // would fit.
-                    if (!(value is short ret2))
+                    if (!(value is short shortValue))
                     {
                         throw new ArgumentException("Cannot convert", nameof(value));
                     }
-                    return ret2;
+                    return shortValue;
                 }
-                return ret;
+                return intValue;
             }
 
             // The parsed value is cast to int, so the cast is where the range is narrowed to
@@ -165,9 +165,9 @@ namespace Wellano.Distillery.Destinations
                 return AbapString.ParseByteSequence(valueString);
             }
 
-            else if (value is byte[] ret)
+            else if (value is byte[] bytes)
             {
-                return ret;
+                return bytes;
             }
 
             throw new ArgumentException("Cannot convert", nameof(value));
@@ -187,19 +187,19 @@ namespace Wellano.Distillery.Destinations
         {
             if (!(value is string valueString))
             {
-                if (!(value is int ret))
+                if (!(value is int intValue))
                 {
                     // Unsigned integers arrive boxed as int or byte; short and other widths are
                     // rejected.
-                    if (!(value is byte ret2))
+                    if (!(value is byte byteValue))
                     {
                         throw new ArgumentException("Cannot convert", nameof(value));
                     }
 
-                    return ret2;
+                    return byteValue;
                 }
 
-                return ret;
+                return intValue;
             }
 
             // The parsed value is cast to int, which narrows its range to Int32.
