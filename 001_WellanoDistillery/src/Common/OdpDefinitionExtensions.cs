@@ -15,15 +15,15 @@ namespace Wellano.Distillery.Common
         public static NamedList<FieldInfo> GetFieldInfos(this OdpDefinition odpDefinition)
         {
             IList<OdpField> odpFields = odpDefinition.Fields;
-            int nodpFields = odpFields.Count;
-            var fieldInfos = new NamedList<FieldInfo>(nodpFields);
-            for (int i = 0; nodpFields > i; ++i)
+            int fieldCount = odpFields.Count;
+            var fieldInfos = new NamedList<FieldInfo>(fieldCount);
+            for (int i = 0; fieldCount > i; ++i)
             {
                 OdpField odpField = odpFields[i];
                 IList<Selection> odpSelections = odpField.Selections;
-                int nodpSelections = odpSelections.Count;
-                IList<SelectionInfo> selections = new SelectionInfo[nodpSelections];
-                for (int j = 0; nodpSelections > j; ++j)
+                int selectionCount = odpSelections.Count;
+                IList<SelectionInfo> selections = new SelectionInfo[selectionCount];
+                for (int j = 0; selectionCount > j; ++j)
                 {
                     selections[j] = new SelectionInfo(odpSelections[j].Value);
                 }
