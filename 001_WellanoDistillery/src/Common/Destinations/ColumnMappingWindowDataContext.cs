@@ -65,10 +65,10 @@ namespace Wellano.Distillery.Common.Destinations {
             // Both flags true keeps every row, only NotMapped keeps rows whose IsSourceNull is
             // true, and only Mapped keeps rows whose IsSourceNull is false. Both false gives an
             // empty list.
-            IEnumerable<ColumnMappingWindowRow> sourceColumnData = IsDisplayNotMappedChecked || IsDisplayMappedChecked ? mappingRows.Where(row => row.IsSourceNull == IsDisplayNotMappedChecked || row.IsSourceNull != IsDisplayMappedChecked) : Enumerable.Empty<ColumnMappingWindowRow>();
+            IEnumerable<ColumnMappingWindowRow> matchingRows = IsDisplayNotMappedChecked || IsDisplayMappedChecked ? mappingRows.Where(row => row.IsSourceNull == IsDisplayNotMappedChecked || row.IsSourceNull != IsDisplayMappedChecked) : Enumerable.Empty<ColumnMappingWindowRow>();
             // The matching rows are copied here, so changing a row's source does not add it to or
             // drop it from the grid until a flag changes.
-            ColumnMappingRowsWindow = new ObservableCollection<ColumnMappingWindowRow>(sourceColumnData);
+            ColumnMappingRowsWindow = new ObservableCollection<ColumnMappingWindowRow>(matchingRows);
             // Must come after the assignment above so the filter box works on the new collection.
             gridFilterTextBox.SourceCollection = ColumnMappingRowsWindow;
         }
